@@ -1,0 +1,959 @@
+using System;
+using System.Timers;
+using Crestron.SimplSharp; // For Basic SIMPL# Classes
+using System.Collections.Generic;
+using System.Numerics;
+using System.Text;
+using Resources;
+
+namespace AppleTvRemote
+{
+    internal sealed class PairingSession
+    {
+        private byte[] publicKey; // client public key
+        private byte[] clientProof; // client proof
+        private byte[] sessionProof; // session proof
+        private byte[] sessionKey; // shared secret
+
+        private static readonly BigInteger Prime = BytesToBigInteger(ParseHex(TextTable.Hj())); // N
+        private static readonly BigInteger Generator = new BigInteger(5); // g
+
+        private const int KeyLength = 384;
+        private const string Username = "Pair-Setup";
+
+        public byte[] PublicKey
+        {
+            get { return publicKey; }
+            private set { publicKey = value; }
+        }
+
+        public byte[] ClientProof
+        {
+            get { return clientProof; }
+            private set { clientProof = value; }
+        }
+
+        public byte[] SessionProof
+        {
+            get { return sessionProof; }
+            private set { sessionProof = value; }
+        }
+
+        public byte[] SessionKey
+        {
+            get { return sessionKey; }
+            private set { sessionKey = value; }
+        }
+
+        private PairingSession() { }
+
+        public static PairingSession Create(string pin, byte[] salt, byte[] serverKey)
+        {
+            if (string.IsNullOrEmpty(pin)) throw new System.ApplicationException(TextTable.HF());
+            if (salt == null || salt.Length == 0) throw new System.ApplicationException(TextTable.Hf());
+            if (serverKey == null || serverKey.Length == 0) throw new System.ApplicationException(TextTable.HG());
+
+            BigInteger B = BytesToBigInteger(serverKey);
+            // A server key that is a multiple of the prime would force the shared secret to a
+            // fixed value, so it is rejected before any private value is generated.
+            if (Mod(B, Prime) == BigInteger.Zero) throw new System.ApplicationException(TextTable.Hg());
+
+            BigInteger a = RandomBigInt();
+            BigInteger A = BigInteger.ModPow(Generator, a, Prime);
+            byte[] pubA = BigToBytes(A, KeyLength);
+            byte[] pubB = BigToBytes(B, KeyLength);
+
+            // k is the hash of the prime and the generator, each left-padded to 384 bytes, and u
+            // is the hash of both padded public keys. Padding changes the hash, so both sides must
+            // pad to the same length.
+            BigInteger k = ToBig(new[] { BigToBytes(Prime, KeyLength), BigToBytes(Generator, KeyLength) });
+            BigInteger u = ToBig(new[] { pubA, pubB });
+
+            // x hashes the salt followed by the hash of a fixed prefix joined to the PIN, so the
+            // same PIN with a different salt gives a different x.
+            BigInteger x = ToBig(salt, pin);
+            BigInteger v = BigInteger.ModPow(Generator, x, Prime);
+            // B - k*v is usually negative, and Mod brings it back into [0, Prime) before it is
+            // used as a base.
+            BigInteger S = Mod(B - k * v, Prime);
+            // The exponent a + u*x is not reduced first; ModPow accepts an exponent of any size,
+            // so the result is the same.
+            BigInteger exp = a + u * x;
+            BigInteger K = BigInteger.ModPow(S, exp, Prime);
+
+            // The session key is SHA-512 of the unpadded big-endian secret, so it is 64 bytes
+            // long, and K's leading zero bytes are not hashed.
+            byte[] session = Hash(new[] { BigToBytes(K) });
+
+            byte[] proofM = ComputeProof(A, B, salt, session);
+            // The expected server proof hashes A, the client proof and the session key, in that
+            // order, and the server's reply is compared with it.
+            byte[] proofM2 = Hash(new[] { BigToBytes(A), proofM, session });
+
+            return new PairingSession
+            {
+                PublicKey = pubA,
+                ClientProof = proofM,
+                SessionProof = proofM2,
+                SessionKey = session
+            };
+        }
+
+        private static byte[] BigToBytes(BigInteger value)
+        {
+            if (value < BigInteger.Zero) throw new System.ApplicationException(TextTable.HH());
+            byte[] bytes = value.ToByteArray();
+            int length = bytes.Length;
+            while (length > 1 && bytes[length - 1] == 0) length--;
+            byte[] output = new byte[length];
+            // This reverses ToByteArray's little-endian order into big-endian.
+            for (int i = 0; i < length; i++) output[i] = bytes[length - 1 - i];
+            return output;
+        }
+
+        private static BigInteger RandomBigInt()
+        {
+            // 32 random bytes give a private exponent of up to 256 bits, and the loop only rejects
+            // zero.
+            byte[] rand = new byte[32];
+            using (var rng = new System.Security.Cryptography.RNGCryptoServiceProvider())
+            {
+                BigInteger value;
+                do
+                {
+                    rng.GetBytes(rand);
+                    value = BytesToBigInteger(rand);
+                } while (value <= 0);
+
+                return value;
+            }
+        }
+
+        private static BigInteger ToBig(byte[] salt, string pin)
+        {
+            byte[] user = Encoding.UTF8.GetBytes(TextTable.Hh() + pin);
+            byte[] inner = Hash(new[] { user });
+            return ToBig(new[] { salt, inner });
+        }
+
+        private static byte[] ComputeProof(BigInteger A, BigInteger B, byte[] salt, byte[] key)
+        {
+            byte[] h1 = Hash(new[] { BigToBytes(Prime) });
+            byte[] h2 = Hash(new[] { BigToBytes(Generator) });
+            byte[] user = Hash(new[] { Encoding.UTF8.GetBytes(TextTable.HI()) });
+            byte[] xor = new byte[h1.Length];
+            // Both hashes are SHA-512 outputs of 64 bytes, so indexing h2 by h1's length stays in
+            // range.
+            for (int i = 0; i < h1.Length; i++) xor[i] = (byte)(h1[i] ^ h2[i]);
+
+            // The order of the parts is part of the proof. Reordering them gives a different
+            // digest.
+            return Hash(new[]
+            {
+                xor,
+                user,
+                salt,
+                BigToBytes(A),
+                BigToBytes(B),
+                key
+            });
+        }
+
+        private static BigInteger ToBig(params byte[][] parts) => BytesToBigInteger(Hash(parts));
+
+        private static byte[] Hash(params byte[][] parts)
+        {
+            using (var sha512 = new System.Security.Cryptography.SHA512Managed())
+            {
+                var buffer = new System.Collections.Generic.List<byte>();
+                for (int i = 0; i < parts.Length; i++)
+                {
+                    // A null part is skipped, so it hashes the same as an empty one.
+                    if (parts[i] == null) continue;
+                    buffer.AddRange(parts[i]);
+                }
+
+                return sha512.ComputeHash(buffer.ToArray());
+            }
+        }
+
+        private static BigInteger Mod(BigInteger value, BigInteger modulus)
+        {
+            BigInteger result = value % modulus;
+            // C#'s % keeps the sign of the dividend. For example, -3 % 7 is -3, and this corrects
+            // it to 4.
+            if (result < BigInteger.Zero) result += modulus;
+            return result;
+        }
+
+        private static BigInteger BytesToBigInteger(byte[] bytes)
+        {
+            if (bytes == null || bytes.Length == 0) return BigInteger.Zero;
+            // The extra high byte stays zero so BigInteger never reads the top bit as a sign. For
+            // example, {0xFF} gives 255, not -1.
+            byte[] positive = new byte[bytes.Length + 1];
+            // The input is big-endian and BigInteger expects little-endian, so the bytes are
+            // reversed.
+            for (int i = 0; i < bytes.Length; i++) positive[i] = bytes[bytes.Length - 1 - i];
+            positive[positive.Length - 1] = 0;
+            return new BigInteger(positive);
+        }
+
+        private static byte[] BigToBytes(BigInteger value, int length)
+        {
+            if (value < BigInteger.Zero) throw new System.ApplicationException(TextTable.HH());
+            byte[] bytes = value.ToByteArray();
+            int size = bytes.Length - 1;
+            while (size > 0 && bytes[size] == 0) size--;
+            int used = size + 1;
+            // A value wider than the requested length cannot be padded and is rejected instead of
+            // being truncated.
+            if (used > length) throw new System.ApplicationException(TextTable.Hi());
+            byte[] output = new byte[length];
+            for (int i = 0; i < used; i++) output[length - 1 - i] = bytes[i];
+            return output;
+        }
+
+        private static byte[] ParseHex(string hex)
+        {
+            hex = hex.Replace(TextTable.Bl(), string.Empty).Replace(TextTable.HJ(), string.Empty).Replace(TextTable.Bn(), string.Empty).Replace(TextTable.al(), string.Empty);
+            // With an odd number of hex digits, the last digit is dropped by the integer division.
+            byte[] output = new byte[hex.Length / 2];
+            for (int i = 0; i < output.Length; i++) output[i] = Convert.ToByte(hex.Substring(i * 2, 2), 16);
+            return output;
+        }
+    }
+
+    internal static class PayloadCodec
+    {
+        /// <summary>
+        /// Every request is a four-entry map with a command name, the caller's identifier, a type
+        /// number and a content map. The content map is empty here.
+        /// </summary>
+        public static byte[] EncodeEmptyRequest(int identifier)
+        {
+            var body = new System.Collections.Generic.Dictionary<string, object>();
+            body.Add(TextTable.HK(), TextTable.en());
+            body.Add(TextTable.fN(), identifier);
+            body.Add(TextTable.fO(), 2);
+            body.Add(TextTable.EJ(), new System.Collections.Generic.Dictionary<string, object>());
+            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            WriteValue(buffer, body);
+            return buffer.ToArray();
+        }
+
+        public static byte[] EncodeFlaggedRequest(int identifier, int state, bool touched)
+        {
+            var body = new System.Collections.Generic.Dictionary<string, object>();
+            body.Add(TextTable.HK(), TextTable.Hk());
+            body.Add(TextTable.fN(), identifier);
+            body.Add(TextTable.fO(), 2);
+
+            var values = new System.Collections.Generic.Dictionary<string, object>();
+            values.Add(TextTable.HL(), touched ? 1 : 2);
+            values.Add(TextTable.Hk(), state);
+            body.Add(TextTable.EJ(), values);
+
+            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            WriteValue(buffer, body);
+            return buffer.ToArray();
+        }
+
+        public static byte[] EncodeSessionRequest(int identifier, ulong id, int method, int width, int height)
+        {
+            var values = new System.Collections.Generic.Dictionary<string, object>();
+            values.Add(TextTable.Hl(), id);
+            values.Add(TextTable.HM(), 1);
+            values.Add(TextTable.Hm(), method);
+            values.Add(TextTable.HN(), width);
+            values.Add(TextTable.Hn(), height);
+
+            var body = new System.Collections.Generic.Dictionary<string, object>();
+            body.Add(TextTable.HK(), TextTable.HO());
+            body.Add(TextTable.fN(), identifier);
+            body.Add(TextTable.fO(), 1);
+            body.Add(TextTable.EJ(), values);
+
+            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            WriteValue(buffer, body);
+            return buffer.ToArray();
+        }
+
+        public static byte[] EncodeDataFrame(byte[] output)
+        {
+            System.Collections.Generic.List<byte> data = new System.Collections.Generic.List<byte>();
+            // 0xe2 is the header of a two-entry map, so exactly two key and value pairs must
+            // follow.
+            data.Add(0xe2);
+            WriteString(data, TextTable.Ho());
+            WriteBytes(data, output);
+            WriteString(data, TextTable.HP());
+            // 0x0c is the small-integer encoding of 4 (0x08 + 4).
+            data.Add(0x0c); // 12
+            return BuildFrame(5, data.ToArray());
+        }
+
+        public static byte[] EncodeAckFrame(byte[] output)
+        {
+            return BuildFrame(6, WrapPayload(output));
+        }
+
+        private static byte[] WrapPayload(byte[] output)
+        {
+            // 0xe1 is the header of a one-entry map.
+            System.Collections.Generic.List<byte> data = new System.Collections.Generic.List<byte> { 0xe1 };
+            WriteString(data, TextTable.Ho());
+            WriteBytes(data, output);
+            return data.ToArray();
+        }
+
+        public static byte[] EncodeFinalFrame(byte[] output)
+        {
+            System.Collections.Generic.List<byte> data = new System.Collections.Generic.List<byte>();
+            data.Add(0xe2);
+            WriteString(data, TextTable.Ho());
+            WriteBytes(data, output);
+            WriteString(data, TextTable.Hq());
+            // 0x09 is the small-integer encoding of 1.
+            data.Add(0x09);
+            return BuildFrame(4, data.ToArray());
+        }
+
+        /// <summary>
+        /// The frame is one opcode byte followed by the payload length in 3 big-endian bytes. For
+        /// example, a 300-byte payload gives the header bytes 00 01 2C after the opcode.
+        /// </summary>
+        private static byte[] BuildFrame(byte opcode, byte[] payload)
+        {
+            if (payload == null) payload = new byte[0];
+            byte[] packet = new byte[payload.Length + 4];
+            packet[0] = opcode;
+            packet[1] = (byte)((payload.Length >> 16) & 0xff);
+            packet[2] = (byte)((payload.Length >> 8) & 0xff);
+            packet[3] = (byte)(payload.Length & 0xff);
+            System.Array.Copy(payload, 0, packet, 4, payload.Length);
+            return packet;
+        }
+
+        public static byte[] EncodeTimedRequest(int identifier, ulong id)
+        {
+            var values = new System.Collections.Generic.Dictionary<string, object>();
+            values.Add(TextTable.Hr(), TextTable.HS());
+            values.Add(TextTable.Hs(), id);
+
+            var body = new System.Collections.Generic.Dictionary<string, object>();
+            body.Add(TextTable.HK(), TextTable.HR());
+            body.Add(TextTable.fN(), identifier);
+            body.Add(TextTable.fO(), 2);
+            body.Add(TextTable.EJ(), values);
+
+            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            WriteValue(buffer, body);
+            return buffer.ToArray();
+        }
+
+        public static byte[] EncodeProbeRequest(int identifier)
+        {
+            var body = new System.Collections.Generic.Dictionary<string, object>();
+            body.Add(TextTable.HK(), TextTable.fL());
+            body.Add(TextTable.fN(), identifier);
+            body.Add(TextTable.fO(), 2);
+            body.Add(TextTable.EJ(), new System.Collections.Generic.Dictionary<string, object>());
+            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            WriteValue(buffer, body);
+            return buffer.ToArray();
+        }
+
+        public static byte[] EncodeInfoRequest(int identifier)
+        {
+            var body = new System.Collections.Generic.Dictionary<string, object>();
+            body.Add(TextTable.HK(), TextTable.fl());
+            body.Add(TextTable.fN(), identifier);
+            body.Add(TextTable.fO(), 2);
+
+            var values = new System.Collections.Generic.Dictionary<string, object>();
+            values.Add(TextTable.HT(), TextTable.Ht());
+
+            body.Add(TextTable.EJ(), values);
+            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            WriteValue(buffer, body);
+            return buffer.ToArray();
+        }
+
+        /// <summary>
+        /// A null content map is sent as an empty map, so the message always has four entries.
+        /// </summary>
+        public static byte[] EncodeMessage(string command, int type, int identifier, System.Collections.Generic.Dictionary<string, object> content)
+        {
+            var body = new System.Collections.Generic.Dictionary<string, object>();
+            body.Add(TextTable.HK(), command);
+            body.Add(TextTable.fN(), identifier);
+            body.Add(TextTable.fO(), type);
+            body.Add(TextTable.EJ(), content ?? new System.Collections.Generic.Dictionary<string, object>());
+
+            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            WriteValue(buffer, body);
+            return buffer.ToArray();
+        }
+
+        public static object DecodeValue(byte[] data)
+        {
+            // Each call starts a fresh reference list, so back-references never reach across
+            // messages.
+            if (data == null) throw new System.ApplicationException(TextTable.Hv());
+            int index = 0;
+            var references = new System.Collections.Generic.List<object>();
+            int marker;
+            return ReadValue(data, ref index, references, out marker);
+        }
+
+        /// <summary>
+        /// The status entry is added only when it is given, so the content map has one or two
+        /// entries.
+        /// </summary>
+        public static byte[] EncodeNamedStringRequest(int identifier, string command, string status = null)
+        {
+            var body = new System.Collections.Generic.Dictionary<string, object>();
+            body.Add(TextTable.HK(), TextTable.Hx());
+            body.Add(TextTable.fN(), identifier);
+            body.Add(TextTable.fO(), 2);
+            var values = new System.Collections.Generic.Dictionary<string, object>();
+            values.Add(TextTable.Hy(), command ?? string.Empty);
+            if (status != null) values.Add(TextTable.HY(), status);
+            body.Add(TextTable.EJ(), values);
+            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            WriteValue(buffer, body);
+            return buffer.ToArray();
+        }
+
+        private static void WriteValue(System.Collections.Generic.List<byte> buffer, object value)
+        {
+            if (value == null)
+            {
+                buffer.Add(0x04);
+                return;
+            }
+
+            if (value is string)
+            {
+                WriteString(buffer, (string)value);
+                return;
+            }
+
+            if (value is byte[])
+            {
+                WriteBytes(buffer, (byte[])value);
+                return;
+            }
+
+            if (value is int)
+            {
+                WriteInteger(buffer, (ulong)(int)value);
+                return;
+            }
+
+            if (value is long)
+            {
+                long number = (long)value;
+                if (number < 0)
+                {
+                    // Negative longs have no encoding except -1, which has its own marker 0x07.
+                    if (number == -1)
+                    {
+                        buffer.Add(0x07);
+                        return;
+                    }
+
+                    throw new System.ApplicationException(TextTable.HU());
+                }
+
+                WriteInteger(buffer, (ulong)number);
+                return;
+            }
+
+            if (value is ulong)
+            {
+                WriteInteger(buffer, (ulong)value);
+                return;
+            }
+
+            if (value is bool)
+            {
+                buffer.Add((bool)value ? (byte)0x01 : (byte)0x02);
+                return;
+            }
+
+            if (value is double)
+            {
+                buffer.Add(0x36);
+                byte[] bytes = BitConverter.GetBytes((double)value);
+                if (!BitConverter.IsLittleEndian) Array.Reverse(bytes);
+                buffer.AddRange(bytes);
+                return;
+            }
+
+            var list = value as System.Collections.Generic.List<object>;
+            if (list != null)
+            {
+                // A list of 15 or more items uses the open-ended header 0xdf and closes with 0x03,
+                // which the decoder treats as the end.
+                if (list.Count >= 0x0f) buffer.Add(0xdf);
+                else buffer.Add((byte)(0xd0 + list.Count));
+                for (int i = 0; i < list.Count; i++) WriteValue(buffer, list[i]);
+                if (list.Count >= 0x0f) buffer.Add(0x03);
+                return;
+            }
+
+            var map = value as System.Collections.Generic.Dictionary<string, object>;
+            if (map != null)
+            {
+                // A map header holds only 0 to 14 entries, because a count nibble of 15 means
+                // open-ended, so larger maps are refused.
+                if (map.Count >= 0x0f) throw new System.ApplicationException(TextTable.Hu());
+                buffer.Add((byte)(0xe0 + map.Count));
+                foreach (var kvp in map)
+                {
+                    WriteString(buffer, kvp.Key);
+                    WriteValue(buffer, kvp.Value);
+                }
+                return;
+            }
+
+            throw new System.ApplicationException(TextTable.HV() + value.GetType().FullName);
+        }
+
+        private static object ReadValue(byte[] data, ref int index, System.Collections.Generic.List<object> references, out int marker)
+        {
+            if (index >= data.Length) throw new System.ApplicationException(TextTable.HW());
+            marker = data[index++];
+            if (marker == 0x01) return true;
+            if (marker == 0x02) return false;
+            if (marker == 0x03) return null;
+            if (marker == 0x04) return null;
+            if (marker == 0x07) return -1;
+            // This is the inverse of the small-integer form. For example, 0x0a decodes as 2.
+            if (marker >= 0x08 && marker <= 0x2f) return marker - 0x08;
+            if (marker == 0x30)
+            {
+                EnsureAvailable(data, index, 1);
+                return (int)data[index++];
+            }
+
+            if (marker == 0x31)
+            {
+                EnsureAvailable(data, index, 2);
+                // Multi-byte integers and lengths are little-endian. For example, 0x31 0x2c 0x01
+                // decodes as 300.
+                int number = data[index] | (data[index + 1] << 8);
+                index += 2;
+                return number;
+            }
+
+            if (marker == 0x32)
+            {
+                EnsureAvailable(data, index, 4);
+                // This is read as a signed int, so a value of 0x80000000 or more comes out
+                // negative.
+                int number = data[index] | (data[index + 1] << 8) | (data[index + 2] << 16) | (data[index + 3] << 24);
+                index += 4;
+                return number;
+            }
+
+            if (marker == 0x33)
+            {
+                EnsureAvailable(data, index, 8);
+                ulong output = data[index] | ((ulong)data[index + 1] << 8) |
+                               ((ulong)data[index + 2] << 16) | ((ulong)data[index + 3] << 24) |
+                               ((ulong)data[index + 4] << 32) | ((ulong)data[index + 5] << 40) |
+                               ((ulong)data[index + 6] << 48) | ((ulong)data[index + 7] << 56);
+                index += 8;
+                return output;
+            }
+
+            // The string length is carried in the marker: 0x40 is empty and 0x60 is 32 bytes.
+            if (marker >= 0x40 && marker <= 0x60)
+            {
+                int length = marker - 0x40;
+                EnsureAvailable(data, index, length);
+                string output = System.Text.Encoding.UTF8.GetString(data, index, length);
+                index += length;
+                return output;
+            }
+
+            if (marker == 0x61)
+            {
+                EnsureAvailable(data, index, 1);
+                int length = data[index++];
+                EnsureAvailable(data, index, length);
+                string output = System.Text.Encoding.UTF8.GetString(data, index, length);
+                index += length;
+                return output;
+            }
+
+            if (marker == 0x62)
+            {
+                EnsureAvailable(data, index, 2);
+                int length = data[index] | (data[index + 1] << 8);
+                index += 2;
+                EnsureAvailable(data, index, length);
+                string output = System.Text.Encoding.UTF8.GetString(data, index, length);
+                index += length;
+                return output;
+            }
+
+            if (marker >= 0x70 && marker <= 0x90)
+            {
+                int length = marker - 0x70;
+                EnsureAvailable(data, index, length);
+                byte[] output = new byte[length];
+                Array.Copy(data, index, output, 0, length);
+                index += length;
+                return output;
+            }
+
+            if (marker == 0x91)
+            {
+                EnsureAvailable(data, index, 1);
+                int length = data[index++];
+                EnsureAvailable(data, index, length);
+                byte[] output = new byte[length];
+                Array.Copy(data, index, output, 0, length);
+                index += length;
+                return output;
+            }
+
+            if (marker == 0x92)
+            {
+                EnsureAvailable(data, index, 2);
+                int length = data[index] | (data[index + 1] << 8);
+                index += 2;
+                EnsureAvailable(data, index, length);
+                byte[] output = new byte[length];
+                Array.Copy(data, index, output, 0, length);
+                index += length;
+                return output;
+            }
+
+            if (marker == 0x93)
+            {
+                EnsureAvailable(data, index, 4);
+                int length = data[index] | (data[index + 1] << 8) | (data[index + 2] << 16) | (data[index + 3] << 24);
+                index += 4;
+                EnsureAvailable(data, index, length);
+                byte[] output = new byte[length];
+                Array.Copy(data, index, output, 0, length);
+                index += length;
+                return output;
+            }
+
+            // Markers 0xa0 to 0xc0 point back to an earlier recorded value. An index that is not
+            // yet recorded yields null instead of an error.
+            if (marker >= 0xa0 && marker <= 0xc0)
+            {
+                int target = marker - 0xa0;
+                if (target >= 0 && target < references.Count) return references[target];
+                return null;
+            }
+
+            if (marker == 0xc1)
+            {
+                EnsureAvailable(data, index, 1);
+                int target = data[index++];
+                if (target >= 0 && target < references.Count) return references[target];
+                return null;
+            }
+
+            if ((marker & 0xf0) == 0xd0)
+            {
+                var list = new System.Collections.Generic.List<object>();
+                int count = marker & 0x0f;
+                while (count > 0)
+                {
+                    // A count nibble of 15 is never decremented, so the container reads until an
+                    // item with marker 0x03 ends it.
+                    if (count != 15) count--;
+                    int itemMarker;
+                    object item = ReadValue(data, ref index, references, out itemMarker);
+                    if (itemMarker == 0x03) return list;
+                    // Only values with their own payload, such as strings, data and wide integers,
+                    // are recorded. Back-reference indexes count them in read order.
+                    if (IsReferenceable(itemMarker)) references.Add(item);
+                    list.Add(item);
+                }
+
+                return list;
+            }
+
+            if ((marker & 0xf0) == 0xe0)
+            {
+                var map = new System.Collections.Generic.Dictionary<string, object>();
+                int count = marker & 0x0f;
+                while (count > 0)
+                {
+                    if (count != 15) count--;
+                    int keyMarker;
+                    object keyValue = ReadValue(data, ref index, references, out keyMarker);
+                    if (keyMarker == 0x03) return map;
+                    if (IsReferenceable(keyMarker)) references.Add(keyValue);
+                    // A null key becomes the empty string, and a repeated key overwrites the
+                    // earlier value.
+                    string key = keyValue == null ? string.Empty : keyValue.ToString();
+                    int valueMarker;
+                    object item = ReadValue(data, ref index, references, out valueMarker);
+                    if (IsReferenceable(valueMarker)) references.Add(item);
+                    map[key] = item;
+                }
+
+                return map;
+            }
+
+            throw new System.ApplicationException(TextTable.Hw() + marker.ToString(TextTable.gD()));
+        }
+
+        private static void EnsureAvailable(byte[] data, int index, int count)
+        {
+            // The check is written as index > Length - count so that index + count cannot
+            // overflow.
+            if (count < 0 || index < 0 || index > data.Length - count) throw new System.ApplicationException(TextTable.HW());
+        }
+
+        private static bool IsReferenceable(int marker)
+        {
+            // Marker 0x03 ends a container.
+            if (marker == 0x00 || marker == 0x01 || marker == 0x02 || marker == 0x03 || marker == 0x04 || marker == 0x07) return false;
+            if (marker >= 0x08 && marker <= 0x2f) return false;
+            if (marker >= 0xa0 && marker <= 0xc4) return false;
+            if ((marker & 0xf0) == 0xd0 || (marker & 0xf0) == 0xe0) return false;
+            return true;
+        }
+
+        private static void WriteInteger(System.Collections.Generic.List<byte> buffer, ulong value)
+        {
+            // Values 0 to 39 fit in the marker byte itself. For example, 39 gives 0x2f, and 40
+            // gives 0x30 0x28.
+            if (value <= 39)
+            {
+                buffer.Add((byte)(0x08 + value));
+                return;
+            }
+
+            if (value < 0x100)
+            {
+                buffer.Add(0x30);
+                buffer.Add((byte)value);
+                return;
+            }
+
+            if (value < 0x00010000)
+            {
+                buffer.Add(0x31);
+                buffer.Add((byte)value);
+                buffer.Add((byte)(value >> 8));
+                return;
+            }
+
+            if (value < 0x0000000100000000)
+            {
+                buffer.Add(0x32);
+                buffer.Add((byte)value);
+                buffer.Add((byte)(value >> 8));
+                buffer.Add((byte)(value >> 16));
+                buffer.Add((byte)(value >> 24));
+                return;
+            }
+
+            buffer.Add(0x33);
+            buffer.Add((byte)value);
+            buffer.Add((byte)(value >> 8));
+            buffer.Add((byte)(value >> 16));
+            buffer.Add((byte)(value >> 24));
+            buffer.Add((byte)(value >> 32));
+            buffer.Add((byte)(value >> 40));
+            buffer.Add((byte)(value >> 48));
+            buffer.Add((byte)(value >> 56));
+        }
+
+        private static void WriteString(System.Collections.Generic.List<byte> buffer, string value)
+        {
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(value ?? string.Empty);
+            // The 32-byte inline limit matches the decoder's 0x40 to 0x60 range, and above that
+            // the length moves into one or two following bytes.
+            if (bytes.Length <= 32)
+            {
+                buffer.Add((byte)(0x40 + bytes.Length));
+                buffer.AddRange(bytes);
+                return;
+            }
+
+            if (bytes.Length <= 255)
+            {
+                buffer.Add(0x61);
+                buffer.Add((byte)bytes.Length);
+                buffer.AddRange(bytes);
+                return;
+            }
+
+            if (bytes.Length <= 65535)
+            {
+                buffer.Add(0x62);
+                buffer.Add((byte)(bytes.Length & 0xff));
+                buffer.Add((byte)((bytes.Length >> 8) & 0xff));
+                buffer.AddRange(bytes);
+                return;
+            }
+
+            throw new System.ApplicationException(TextTable.HX());
+        }
+
+        public static byte[] EncodeStringRequest(int identifier, string name)
+        {
+            var body = new System.Collections.Generic.Dictionary<string, object>();
+            body.Add(TextTable.HK(), TextTable.Hx());
+            body.Add(TextTable.fN(), identifier);
+            body.Add(TextTable.fO(), 2);
+            var values = new System.Collections.Generic.Dictionary<string, object>();
+            values.Add(TextTable.HY(), name ?? string.Empty);
+            body.Add(TextTable.EJ(), values);
+            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            WriteValue(buffer, body);
+            return buffer.ToArray();
+        }
+
+        private static void WriteBytes(System.Collections.Generic.List<byte> buffer, byte[] bytes)
+        {
+            if (bytes == null) bytes = new byte[0];
+            // Byte arrays of up to 31 bytes carry their length in the marker byte 0x70 + length.
+            if (bytes.Length <= 31) buffer.Add((byte)(0x70 + bytes.Length));
+            else if (bytes.Length <= 255)
+            {
+                buffer.Add(0x91);
+                buffer.Add((byte)bytes.Length);
+            }
+            else if (bytes.Length <= 65535)
+            {
+                buffer.Add(0x92);
+                buffer.Add((byte)(bytes.Length & 0xff));
+                buffer.Add((byte)((bytes.Length >> 8) & 0xff));
+            }
+            else throw new System.ApplicationException(TextTable.HZ());
+
+            buffer.AddRange(bytes);
+        }
+
+        private static byte[] ReadBytes(byte[] data, ref int index)
+        {
+            if (index >= data.Length) throw new System.ApplicationException(TextTable.Hz());
+            int marker = data[index++];
+            int length;
+            if (marker >= 0x70 && marker <= 0x8f) length = marker - 0x70;
+            else if (marker == 0x91)
+            {
+                if (index >= data.Length) throw new System.ApplicationException(TextTable.hA());
+                length = data[index++];
+            }
+            else if (marker == 0x92)
+            {
+                if (index + 1 >= data.Length) throw new System.ApplicationException(TextTable.ha());
+                length = data[index] | (data[index + 1] << 8);
+                index += 2;
+            }
+            else throw new System.ApplicationException(TextTable.hB() + marker.ToString(TextTable.gD()));
+            // The length is checked after the header is consumed, so a truncated value fails
+            // before Array.Copy runs.
+            if (index + length > data.Length) throw new System.ApplicationException(TextTable.hb());
+            byte[] output = new byte[length];
+            Array.Copy(data, index, output, 0, length);
+            index += length;
+            return output;
+        }
+
+        public static byte[] DecodePayload(byte[] data)
+        {
+            if (data == null) throw new System.ApplicationException(TextTable.Hp());
+            // The condition i + 4 < Length keeps at least one byte after the key for the value
+            // marker.
+            for (int i = 0; i + 4 < data.Length; i++)
+            {
+                // This finds the first occurrence of the 4-byte key and reads the byte value that
+                // follows it. Later occurrences are ignored.
+                if (data[i] != 0x43 || data[i + 1] != 0x5f || data[i + 2] != 0x70 || data[i + 3] != 0x64) continue;
+                int index = i + 4;
+                return ReadBytes(data, ref index);
+            }
+
+            throw new System.ApplicationException(TextTable.HQ());
+        }
+    }
+
+    internal static class LicenseService
+    {
+
+        internal const string LicenseKeyField = "LicenseKey";
+
+        private static readonly object SyncRoot = new object();
+        private const string ApiUrl = "https://api.polar.sh";
+        private const string OrganizationId = "YOUR_ORGANIZATION_ID";
+        private const string ProductId = "YOUR_PRODUCT_ID";
+        private const string ProductName = "CleanAppleTV";
+        private static License license;
+
+        internal static License License
+        {
+            get
+            {
+                // The license object is built once, on first access, under the lock, so concurrent
+                // first callers share one instance.
+                lock (SyncRoot)
+                {
+                    if (license == null)
+                    {
+                        // This storage call runs before the License constructor, on the first
+                        // access only.
+                        FileStorage.A(TextTable.DW(), License.C(TextTable.hC()), null);
+                        license = new License(new License.LicenseConfig()
+                        {
+                            qc = TextTable.hC(),
+                            B = TextTable.hc(),
+                            b = TextTable.hD(),
+                            C = TextTable.hd(),
+                            c = TextTable.hE(),
+                            qd = License.A(typeof(LicenseService).Assembly),
+                            D = TextTable.DW(),
+                            qe = GetMacAddress,
+                            qf = SendRequest,
+                            qg = message => ErrorLog.Notice(TextTable.t() + message),
+                            qh = message => ErrorLog.Error(TextTable.t() + message),
+                            qk = FileStorage.B,
+                            ql = FileStorage.a,
+                            qm = FileStorage.b,
+                        });
+                    }
+
+                    return license;
+                }
+            }
+        }
+
+        internal static void ActivateLicense(string message) { License.a(message); }
+        internal static void LogLicenseStatus() { License.c(); ErrorLog.Notice(TextTable.he() + License.C()); }
+        internal static bool ValidateLicense(string key) { return License.A(key); }
+
+        private static string GetMacAddress()
+        {
+            short adapter = CrestronEthernetHelper.GetAdapterdIdForSpecifiedAdapterType((EthernetAdapterType)1);
+            return CrestronEthernetHelper.GetEthernetParameter((CrestronEthernetHelper.ETHERNET_PARAMETER_TO_GET)21, adapter);
+        }
+
+        /// <summary>
+        /// This passes the request to the native HTTP helper and returns its status, reason and
+        /// body as an activation result.
+        /// </summary>
+        private static License.ActivationResult SendRequest(string url, string body)
+        {
+            int status;
+            string reason, content;
+            LicenseNative.SendHttpRequest(TextTable.D(), url, TextTable.hF(), TextTable.hf(), TextTable.hf(), System.Text.Encoding.UTF8.GetBytes(body), 15, false, out status, out reason, out content);
+            return new License.ActivationResult { A = status, qb = reason, a = content };
+        }
+    }
+}

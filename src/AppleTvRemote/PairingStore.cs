@@ -1,0 +1,272 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Crestron.SimplSharp.CrestronIO;
+
+namespace AppleTvRemote {
+    /// <summary>
+    /// Keeps one set of credentials in a key=value text file at FilePath.
+    /// </summary>
+    internal sealed class PairingStore {
+        // Fields
+        private const string DefaultDirectory = "\\user\\Data\\ThirdParty\\ValdeBex\\CleanAppleTV\\AppleTv";
+
+        private string filePath;
+
+        private PairingCredentials credentials;
+
+        public Action<string> Logger;
+
+        // Props
+        public string FilePath { get { return this.filePath; } private set { this.filePath = value; } }
+        public PairingCredentials Credentials { get { return this.credentials; } private set { this.credentials = value; } }
+
+        /// <summary>
+        /// True only when display name, endpoint and all three byte fields are non-empty;
+        /// Identifier and Timestamp are not required.
+        /// </summary>
+        public bool HasCredentials {
+            get {
+                return this.Credentials != null && !string.IsNullOrEmpty(this.Credentials.DisplayName) && !string.IsNullOrEmpty(this.Credentials.Endpoint) && this.Credentials.Certificate != null && this.Credentials.Certificate.Length != 0 && this.Credentials.Signature != null && this.Credentials.Signature.Length != 0 && this.Credentials.KeyMaterial != null && this.Credentials.KeyMaterial.Length != 0;
+            }
+        }
+
+        // Methods
+        public PairingStore(string filePath) {
+            this.FilePath = filePath;
+        }
+
+        public static string BuildStorePath(string name) {
+            // An empty or null name falls back to a default before sanitizing, so the path never
+            // uses an empty name.
+            string safeName = Sanitize(string.IsNullOrEmpty(name) ? Resources.TextTable.Gf() : name);
+            return FileStorage.A(Resources.TextTable.DW(), Resources.TextTable.GG() + safeName + Resources.TextTable.Gg(), null);
+        }
+
+        /// <summary>
+        /// Never throws; on a missing file or any read or decode error, Credentials ends up null
+        /// and the reason is logged.
+        /// </summary>
+        public void Load() {
+            this.Credentials = null;
+            try {
+                if (string.IsNullOrEmpty(this.FilePath) || !File.Exists(this.FilePath)) {
+                    this.Log(Resources.TextTable.GH(), Array.Empty<object>());
+                }
+                else {
+                    string[] lines = PairingStore.ReadAllLines(this.FilePath);
+                    Dictionary<string, string> dictionary = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    for (int i = 0; i < lines.Length; i++) {
+                        string text = lines[i];
+                        if (!string.IsNullOrEmpty(text)) {
+                            int num = text.IndexOf('=');
+                            // Lines without '=' or starting with it are skipped; a later duplicate
+                            // key replaces an earlier one.
+                            if (num > 0) {
+                                string key = text.Substring(0, num).Trim();
+                                string value = text.Substring(num + 1).Trim();
+                                dictionary[key] = value;
+                            }
+                        }
+                    }
+                    PairingCredentials loaded = new PairingCredentials();
+                    loaded.Identifier = GetString(dictionary, Resources.TextTable.W());
+                    loaded.Endpoint = GetString(dictionary, Resources.TextTable.Gh());
+                    loaded.KeyMaterial = GetBytes(dictionary, Resources.TextTable.GI());
+                    loaded.DisplayName = GetString(dictionary, Resources.TextTable.Gi());
+                    loaded.Certificate = GetBytes(dictionary, Resources.TextTable.GJ());
+                    loaded.Signature = GetBytes(dictionary, Resources.TextTable.Gj());
+                    loaded.Timestamp = GetString(dictionary, Resources.TextTable.GK());
+                    // Partial credentials are still kept; only the log line differs by
+                    // HasCredentials.
+                    this.Credentials = loaded;
+                    if (this.HasCredentials) {
+                        this.Log(Resources.TextTable.Gk(), new object[]
+                        {
+                            this.FilePath
+                        });
+                    }
+                    else {
+                        this.Log(Resources.TextTable.GL(), new object[]
+                        {
+                            this.FilePath
+                        });
+                    }
+                }
+            }
+            catch (Exception ex) {
+                this.Credentials = null;
+                this.Log(Resources.TextTable.Gl(), new object[]
+                {
+                    ex.ToString()
+                });
+            }
+        }
+
+        /// <summary>
+        /// Fills a missing Timestamp on the passed object itself, then overwrites the whole file.
+        /// Unlike Load, errors are logged and rethrown.
+        /// </summary>
+        public void Save(PairingCredentials m) {
+            if (m == null) {
+                throw new ArgumentNullException(Resources.TextTable.GM());
+            }
+            try {
+                string text = PairingStore.GetDirectory(this.FilePath);
+                if (!Directory.Exists(text)) {
+                    Directory.CreateDirectory(text);
+                }
+                if (string.IsNullOrEmpty(m.Timestamp)) {
+                    m.Timestamp = DateTime.UtcNow.ToString(Resources.TextTable.Gm());
+                }
+                List<string> list = new List<string>();
+                list.Add(Resources.TextTable.GN());
+                list.Add(Resources.TextTable.Gn() + PairingStore.OrEmpty(m.Identifier));
+                list.Add(Resources.TextTable.GO() + PairingStore.OrEmpty(m.Endpoint));
+                list.Add(Resources.TextTable.Go() + ToBase64(m.KeyMaterial));
+                list.Add(Resources.TextTable.GP() + PairingStore.OrEmpty(m.DisplayName));
+                list.Add(Resources.TextTable.Gp() + ToBase64(m.Certificate));
+                list.Add(Resources.TextTable.GQ() + ToBase64(m.Signature));
+                list.Add(Resources.TextTable.Gq() + PairingStore.OrEmpty(m.Timestamp));
+                PairingStore.WriteAllLines(this.FilePath, list.ToArray());
+                // Assigned only after the write succeeds, so a failed save leaves the previous
+                // credentials in memory.
+                this.Credentials = m;
+                this.Log(Resources.TextTable.GR(), new object[]
+                {
+                    this.FilePath
+                });
+            }
+            catch (Exception ex) {
+                this.Log(Resources.TextTable.Gr(), new object[]
+                {
+                    ex.ToString()
+                });
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Clears memory first, so Credentials is null even if deleting the file fails.
+        /// </summary>
+        public void DeleteStore() {
+            try {
+                this.Credentials = null;
+                if (!string.IsNullOrEmpty(this.FilePath) && File.Exists(this.FilePath)) {
+                    File.Delete(this.FilePath);
+                    this.Log(Resources.TextTable.GS(), new object[]
+                    {
+                        this.FilePath
+                    });
+                }
+                else {
+                    this.Log(Resources.TextTable.Gs(), Array.Empty<object>());
+                }
+            }
+            catch (Exception ex) {
+                this.Log(Resources.TextTable.GT(), new object[]
+                {
+                    ex.ToString()
+                });
+            }
+        }
+
+        /// <summary>
+        /// Every non-ASCII-alphanumeric character becomes '_', collapsed by repeated replacement
+        /// and trimmed at both ends; an all-symbol name gives the default.
+        /// </summary>
+        private static string Sanitize(string m) {
+            StringBuilder stringBuilder = new StringBuilder();
+            for (int i = 0; i < m.Length; i++) {
+                char c = m[i];
+                if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9')) {
+                    stringBuilder.Append(c);
+                }
+                else {
+                    stringBuilder.Append('_');
+                }
+            }
+            string str;
+            for (str = stringBuilder.ToString(); str.IndexOf(Resources.TextTable.Gt(), StringComparison.Ordinal) >= 0; str = str.Replace(Resources.TextTable.Gt(), Resources.TextTable.GU())) {
+            }
+            str = str.Trim(new char[]
+            {
+                '_'
+            });
+            if (string.IsNullOrEmpty(str)) {
+                str = Resources.TextTable.Gf();
+            }
+            return str;
+        }
+
+        private static string GetDirectory(string m) {
+            if (string.IsNullOrEmpty(m)) {
+                return Resources.TextTable.Gu();
+            }
+            int num = m.LastIndexOf('\\');
+            // A path without a separator, or with one only at index 0, falls back to a fixed
+            // directory.
+            if (num <= 0) {
+                return Resources.TextTable.Gu();
+            }
+            return m.Substring(0, num);
+        }
+
+        private static string GetString(Dictionary<string, string> m, string n) {
+            string result;
+            if (m.TryGetValue(n, out result)) {
+                return result;
+            }
+            return string.Empty;
+        }
+
+        private static byte[] GetBytes(Dictionary<string, string> m, string n) {
+            string value;
+            if (!m.TryGetValue(n, out value) || string.IsNullOrEmpty(value)) {
+                return new byte[0];
+            }
+            // Malformed base64 throws here, which Load catches and treats as no credentials.
+            return Convert.FromBase64String(value);
+        }
+
+        private static string ToBase64(byte[] m) {
+            if (m != null && m.Length != 0) {
+                return Convert.ToBase64String(m);
+            }
+            return string.Empty;
+        }
+
+        private static string OrEmpty(string m) {
+            return m ?? string.Empty;
+        }
+
+        private static string[] ReadAllLines(string m) {
+            List<string> list = new List<string>();
+            using (StreamReader streamReader = new StreamReader(m, Encoding.UTF8)) {
+                string text;
+                while ((text = streamReader.ReadLine()) != null) {
+                    list.Add(text);
+                }
+            }
+            return list.ToArray();
+        }
+
+        private static void WriteAllLines(string m, string[] n) {
+            // false truncates any existing file rather than appending.
+            using (StreamWriter streamWriter = new StreamWriter(m, false, Encoding.UTF8)) {
+                if (n != null) {
+                    for (int i = 0; i < n.Length; i++) {
+                        streamWriter.WriteLine(n[i]);
+                    }
+                }
+            }
+        }
+
+        private void Log(string m, params object[] args) {
+            Action<string> action = this.Logger;
+            if (action != null) {
+                action(string.Format(m, args));
+            }
+        }
+    }
+}
