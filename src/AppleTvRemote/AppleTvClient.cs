@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Threading;
 
 using Crestron.SimplSharp;
@@ -253,6 +254,7 @@ namespace AppleTvRemote
         public AppleTvClient()
         {
             // The construction-time store uses the default address. Connect replaces it.
+            LogSink = Logging.Write;
             _store = new PairingStore(PairingStore.BuildStorePath(_address));
             _store.Logger = ForwardStoreLog;
             _store.Load();

@@ -119,6 +119,10 @@ namespace AppleTvRemote {
             this.Stop();
         }
 
+        public void AddServiceFoundHandler(EventHandler<ServiceFoundEventArgs> handler) {
+            this.ServiceFound += handler;
+        }
+
         /// <summary>
         /// Runs on a timer thread; exceptions are logged here so they do not escape the callback.
         /// </summary>

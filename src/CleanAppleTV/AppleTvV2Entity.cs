@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using AppleTvRemote;
-using Crestron.DeviceDrivers.EntityModel;
 using Crestron.DeviceDrivers.EntityModel.Data;
 using Crestron.DeviceDrivers.SDK;
 using Crestron.DeviceDrivers.SDK.EntityModel;
@@ -317,7 +316,7 @@ namespace CleanAppleTV
                 // This refuses to start without pairing, without a target, or while a previous
                 // switcher run still owns the timer. Only one sequence per instance can run at a
                 // time.
-                if (!_client.IsPairedFlag() ||
+                if (!_client.IsPairedFlag ||
                     string.IsNullOrWhiteSpace(_targetName) ||
                     (_switcherTimer != null && !_switcherTimer.Disposed))
                 {
@@ -369,7 +368,7 @@ namespace CleanAppleTV
 
             // A step is still used up when the client is not paired. That step is then skipped and
             // not retried.
-            if (!_client.IsPairedFlag())
+            if (!_client.IsPairedFlag)
             {
                 return;
             }
@@ -576,7 +575,7 @@ namespace CleanAppleTV
             {
                 // The PIN is consumed once and cleared under the lock, so two state changes cannot
                 // submit it twice.
-                if (!_client.IsPayloadReady() || string.IsNullOrWhiteSpace(_pendingPin))
+                if (!_client.IsPayloadReady || string.IsNullOrWhiteSpace(_pendingPin))
                 {
                     return;
                 }
@@ -590,7 +589,7 @@ namespace CleanAppleTV
         private void OnLiveAppsChanged()
         {
             var apps = new List<DiscoveredApp>();
-            for (int index = 0; index < _client.Count(); index++)
+            for (int index = 0; index < _client.Count; index++)
             {
                 string bundleId = _client.GetId(index);
                 string name = _client.GetName(index);
@@ -801,7 +800,7 @@ namespace CleanAppleTV
                     timedOut = true;
                     ClearWakeLocked();
                 }
-                else if (!_client.IsPairedFlag())
+                else if (!_client.IsPairedFlag)
                 {
                     _wakeSent = false;
                     if ((now - _lastConnectAttemptUtc).TotalSeconds >= 3)
@@ -855,7 +854,7 @@ namespace CleanAppleTV
                     {
                         SetPowerState(DevicePowerState.On);
                     }
-                    if (_client.IsPairedFlag())
+                    if (_client.IsPairedFlag)
                     {
                         if (deepLinkUrl != null)
                             _client.LaunchUri(deepLinkUrl, null);
@@ -1000,7 +999,7 @@ namespace CleanAppleTV
                     }
 
                     ReleaseHeldLocked();
-                    if (!_client.IsPairedFlag())
+                    if (!_client.IsPairedFlag)
                     {
                         return;
                     }
@@ -1013,7 +1012,7 @@ namespace CleanAppleTV
                 }
 
                 ReleaseHeldLocked();
-                if (_client.IsPairedFlag())
+                if (_client.IsPairedFlag)
                 {
                     _client.PressKey(key);
                 }
@@ -1047,7 +1046,7 @@ namespace CleanAppleTV
 
             HidCommand heldKey = _heldKey.Value;
             _heldKey = null;
-            if (_client.IsPairedFlag())
+            if (_client.IsPairedFlag)
             {
                 _client.SendHidAction(heldKey, HidAction.Release);
             }
@@ -1510,7 +1509,7 @@ namespace CleanAppleTV
             }
 
             SendMenuButton(key, function);
-            if (!_client.IsPairedFlag())
+            if (!_client.IsPairedFlag)
             {
                 return TextTable.Bk();
             }
@@ -1642,8 +1641,8 @@ namespace CleanAppleTV
                 target = _targetName;
             }
 
-            return TextTable.Bs() + (target ?? TextTable.BT()) + TextTable.Bt() + _client.IsPairedFlag() +
-                TextTable.BU() + DevicePowerState + TextTable.Bu() + (_client.Host() ?? TextTable.BV());
+            return TextTable.Bs() + (target ?? TextTable.BT()) + TextTable.Bt() + _client.IsPairedFlag +
+                TextTable.BU() + DevicePowerState + TextTable.Bu() + (_client.Host ?? TextTable.BV());
         }
 
         #region Auto-sleep and room occupancy
@@ -1739,7 +1738,7 @@ namespace CleanAppleTV
             // first. If pairing is still missing after that, the power state is Off but no key is
             // sent.
             _client.Resume();
-            if (_client.IsPairedFlag())
+            if (_client.IsPairedFlag)
             {
                 _client.SendHidAction(HidCommand.Sleep, HidAction.Release);
             }
@@ -1876,7 +1875,7 @@ namespace CleanAppleTV
         /// </summary>
         private bool CloseFrontApp(int switcherMs, int serial)
         {
-            if (!_client.IsPairedFlag())
+            if (!_client.IsPairedFlag)
             {
                 return false;
             }
@@ -1907,11 +1906,11 @@ namespace CleanAppleTV
                 bool pending;
                 lock (_sync)
                     pending = _wakePending;
-                if (!pending && _client.IsPairedFlag())
+                if (!pending && _client.IsPairedFlag)
                     break;
                 if (!SearchPause(200, serial)) return TextTable.bp();
             }
-            if (!_client.IsPairedFlag())
+            if (!_client.IsPairedFlag)
             {
                 return TextTable.bQ();
             }
@@ -1972,7 +1971,7 @@ namespace CleanAppleTV
 
         private string CompanionClose()
         {
-            if (!_client.IsPairedFlag())
+            if (!_client.IsPairedFlag)
             {
                 return TextTable.Bk();
             }
@@ -2227,7 +2226,7 @@ namespace CleanAppleTV
                 return TextTable.bU();
             }
 
-            if (!_client.IsPairedFlag())
+            if (!_client.IsPairedFlag)
             {
                 return TextTable.Bk();
             }

@@ -249,4 +249,27 @@ namespace CleanAppleTV
         /// </summary>
         Release
     }
+
+    /// <summary>
+    /// The remote's keys. Each value is sent as the key code, so the values are the Companion
+    /// protocol's HID codes.
+    /// </summary>
+    public enum HidCommand
+    {
+        Up = 1,
+        Down = 2,
+        Left = 3,
+        Right = 4,
+        Menu = 5,
+        Select = 6,
+        TV = 7,
+        Sleep = 12,
+        Wake = 13,
+        PlayPause = 14,
+        ChannelUp = 15,
+        ChannelDown = 16,
+        Guide = 17,
+        PageUp = 18,
+        PageDown = 19
+    }
 }

@@ -1,0 +1,22 @@
+using System;
+
+namespace AppleTvRemote
+{
+    /// <summary>
+    /// Where the client library's log lines go: the host sets the static hook rd, and every
+    /// client's LogSink hands its lines to it. Lines written while no hook is set are dropped.
+    /// </summary>
+    internal static class Logging
+    {
+        public static Action<string> rd;
+
+        public static void Write(string message)
+        {
+            Action<string> hook = rd;
+            if (hook != null)
+            {
+                hook(message);
+            }
+        }
+    }
+}
