@@ -59,6 +59,13 @@ namespace StandIns
             // The start of the catalog's launch links, which LaunchUri takes only as absolute
             // links holding slot 27's text.
             cache[921] = "s921:s27/";
+            // The line prefixes that PairingStore.Save writes (Gn, GO, Go, GP, Gp, GQ, Gq): the
+            // keys that Load reads back (W, Gh, GI, Gi, GJ, Gj, GK) followed by '='.
+            int[] keys = { 44, 639, 640, 641, 642, 643, 644 };
+            for (int index = 0; index < keys.Length; index++)
+            {
+                cache[651 + index] = cache[keys[index]] + "=";
+            }
             TextTable.Cache = cache;
         }
 
