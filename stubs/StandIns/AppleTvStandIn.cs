@@ -343,7 +343,16 @@ namespace StandIns
 
         private void HandleMessage(Connection connection, byte[] plain)
         {
-            Dictionary<string, object> message = (Dictionary<string, object>)PayloadCodec.DecodeValue(plain);
+            Dictionary<string, object> message;
+            try
+            {
+                message = (Dictionary<string, object>)PayloadCodec.DecodeValue(plain);
+            }
+            catch (ApplicationException ex)
+            {
+                print("Session: a message PayloadCodec does not decode (" + ex.Message + ")");
+                return;
+            }
             string command = message[TextTable.HK()] as string;
             int id = Convert.ToInt32(message[TextTable.fN()]);
             Dictionary<string, object> content = message[TextTable.EJ()] as Dictionary<string, object> ?? new Dictionary<string, object>();

@@ -54,6 +54,8 @@ namespace StandIns
             cache[251] = "CleanAppleTV.AppCatalog.csv";
             // The licence server's address (License reads it from LicenseConfig.B).
             cache[785] = LicenseServerUrl;
+            // An int.ToString format, for the marker byte in PayloadCodec's errors.
+            cache[682] = "X2";
             // The field separator of the loopback protocol, where BoxIdFor keeps '|' out of box ids.
             cache[97] = "|";
             // The screen-id marker of the deep-link console command, which skips four characters.
