@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using CleanAppleTV;
@@ -43,13 +44,61 @@ namespace CleanAppleTV.Tests
             AppleTv.Start();
         }
 
-        /// <summary>Gives a fresh processor file system for one test.</summary>
-        public static string NewProcessorRoot()
+        private static string pairedRoot;
+
+        /// <summary>Gives a fresh processor file system for one test, a copy of copyFrom if given.</summary>
+        public static string NewProcessorRoot(string copyFrom = null)
         {
             string root = Path.Combine(Path.GetTempPath(), "cleanappletv-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(root);
+            if (copyFrom != null)
+            {
+                foreach (string file in Directory.GetFiles(copyFrom, "*", SearchOption.AllDirectories))
+                {
+                    string target = Path.Combine(root, Path.GetRelativePath(copyFrom, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target);
+                }
+            }
             Environment.SetEnvironmentVariable("CRESTRON_ROOT", root);
             return root;
+        }
+
+        /// <summary>A processor file system holding credentials that the Apple TV stand-in knows.</summary>
+        public static string PairedRoot
+        {
+            get
+            {
+                if (pairedRoot == null)
+                {
+                    using (Driver driver = new Driver())
+                    {
+                        Assert.True(driver.Pair(null));
+                        pairedRoot = driver.Root;
+                    }
+                }
+                return pairedRoot;
+            }
+        }
+
+        public static object Call(object target, string method, params object[] args)
+        {
+            Type type = target as Type ?? target.GetType();
+            MethodInfo info = type.GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .First(m => m.Name == method && m.GetParameters().Length == args.Length);
+            try
+            {
+                return info.Invoke(target is Type ? null : target, args);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
+        }
+
+        public static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
         }
 
         public static int ConsoleMark { get { lock (consoleLines) return consoleLines.Count; } }
@@ -138,9 +187,11 @@ namespace CleanAppleTV.Tests
         public readonly string DataDirectory;
         public readonly List<KeyValuePair<string, DriverEntityValue>> Changes = new List<KeyValuePair<string, DriverEntityValue>>();
 
-        public Driver(string dataDirectory = null)
+        public readonly string Root;
+
+        public Driver(string dataDirectory = null, string copyRoot = null)
         {
-            Harness.NewProcessorRoot();
+            Root = Harness.NewProcessorRoot(copyRoot);
             DataDirectory = dataDirectory ?? Path.Combine(Path.GetTempPath(), "cleanappletv-tests", "no-driver-data");
             Entity = new AppleTvV2Entity(new DriverControllerCreationArgs(DataDirectory), new DriverImplementationResources());
             Entity.PropertyChanged += (id, value) => { lock (Changes) Changes.Add(new KeyValuePair<string, DriverEntityValue>(id, value)); };
@@ -150,6 +201,36 @@ namespace CleanAppleTV.Tests
         {
             Entity.ConfigurationController.ApplyConfiguration(DataDrivenConfigurationController.ApplyConfigurationAction.ApplyToRuntime, "test",
                 new Dictionary<string, DriverEntityValue?> { { item(), new DriverEntityValue(value) } });
+        }
+
+        internal AppleTvRemote.AppleTvClient Client
+        {
+            get { return (AppleTvRemote.AppleTvClient)Harness.Field(Entity, "_client"); }
+        }
+
+        /// <summary>A driver whose client holds an open session with the Apple TV stand-in.</summary>
+        public static Driver WithSession(string dataDirectory = null)
+        {
+            int mark = Harness.DeviceMark;
+            Driver driver = new Driver(dataDirectory, Harness.PairedRoot);
+            driver.Configure(TextTable.W, Harness.BoxName);
+            Assert.True(Harness.WaitForDevice(mark, "app list request"));
+            Assert.True(Harness.WaitFor(() => driver.Entity.MediaDeviceNodes.Count == 2 + Harness.AppleTv.Apps.Count));
+            return driver;
+        }
+
+        /// <summary>Sets the target, and gives the PIN (the stand-in's when pin is null) once it is shown.</summary>
+        public bool Pair(string pin)
+        {
+            int mark = Harness.DeviceMark;
+            Configure(TextTable.W, Harness.BoxName);
+            if (!Harness.WaitForDevice(mark, "PIN") || !Harness.WaitFor(() => Client.IsPayloadReady))
+            {
+                return false;
+            }
+            Configure(TextTable.w, pin ?? Harness.AppleTv.Pin);
+            return pin == null ? Harness.WaitFor(() => Directory.GetFiles(Root, TextTable.GG() + "*", SearchOption.AllDirectories).Length == 1)
+                : Harness.WaitForDevice(mark, "wrong PIN");
         }
 
         public void Dispose()
