@@ -206,8 +206,7 @@ namespace CleanAppleTV.Tests
             using (Driver driver = Driver.WithSession())
             {
                 int mark = Harness.DeviceMark;
-                string result;
-                Assert.True(driver.Client.TryAuthenticate("hello", true, out result), result);
+                Assert.Equal(TextTable.bV(), Harness.Call(driver.Entity, "CompanionType", "hello"));
                 Assert.True(Harness.WaitForDevice(mark, "text entered 'hello'"));
                 Assert.Contains("Session: text cleared", Harness.DeviceSince(mark));
 
