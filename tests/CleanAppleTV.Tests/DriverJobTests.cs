@@ -63,10 +63,12 @@ namespace CleanAppleTV.Tests
         public void SettingTheTargetDiscoversTheBoxAndConnects()
         {
             int mark = Harness.DeviceMark;
+            int console = Harness.ConsoleMark;
             using (Driver driver = new Driver())
             {
                 driver.Configure(TextTable.W, Harness.BoxName);
                 Assert.True(Harness.WaitForDevice(mark, "driver connected"));
+                Assert.Contains(Harness.ConsoleSince(console), line => line.Contains(TextTable.GA() + Harness.BoxName + TextTable.Ga()));
                 Assert.Equal(StandIns.StandInTextTable.AppleTvAddress, driver.Client.Host);
             }
         }
@@ -152,6 +154,12 @@ namespace CleanAppleTV.Tests
                 driver.Entity.RunCommand("menuButton:down", "Low");
                 Assert.True(Harness.WaitForDevice(mark, "key 2 release"));
 
+                mark = Harness.DeviceMark;
+                typeof(AppleTvV2Entity).GetField("_heldKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .SetValue(driver.Entity, (HidCommand?)HidCommand.Left);
+                Harness.Call(driver.Entity, "OnHoldFailsafe", (object)null);
+                Assert.True(Harness.WaitForDevice(mark, "key 3 release"));
+
                 int console = Harness.ConsoleMark;
                 string reply = AppleTvV2Entity.RunCompanionCommand(TextTable.aZ() + " " + TextTable.bO() + " " + TextTable.Bj() + " " + TextTable.az());
                 Assert.StartsWith(TextTable.BL(), reply);
@@ -174,6 +182,10 @@ namespace CleanAppleTV.Tests
                 Assert.True(Harness.WaitForDevice(mark, "open link " + link));
                 Assert.True(Harness.WaitForConsole(console, TextTable.l() + link + TextTable.M()));
                 Assert.Contains("Session: key 13 release (wake)", Harness.DeviceSince(mark));
+
+                mark = Harness.DeviceMark;
+                Assert.Equal(TextTable.p(), CrestronConsole.RunLine(TextTable.j() + " " + link + "2 " + TextTable.N() + " tv1"));
+                Assert.True(Harness.WaitForDevice(mark, "open link " + link + "2", 1000));
 
                 mark = Harness.DeviceMark;
                 string hostLink = "https://www." + TextTable.bz() + "/" + TextTable.n();

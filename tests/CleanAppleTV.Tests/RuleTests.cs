@@ -65,7 +65,7 @@ namespace CleanAppleTV.Tests
         }
 
         [Fact]
-        public void PairingStoreKeepsCredentialsAndRejectsPartialOrBrokenFiles()
+        public void StoresKeepCredentialsRejectBrokenFilesAndCarryLegacyFilesOver()
         {
             string path = PairingStore.BuildStorePath("Living Room!!");
             Assert.EndsWith(TextTable.GG() + "Living_Room" + TextTable.Gg(), path);
@@ -84,6 +84,9 @@ namespace CleanAppleTV.Tests
             FileStorage.a(path, TextTable.Go() + "not base64!\n");
             loaded.Load();
             Assert.Null(loaded.Credentials);
+
+            FileStorage.a(TextTable.DX(), "legacy");
+            Assert.Equal("legacy", FileStorage.B(AppSnapshotStore.SnapshotFilePath));
         }
 
         [Fact]
