@@ -53,6 +53,7 @@ namespace AppleTvRemote
         private readonly LicenseConfig config;
         private readonly object sync = new object();
         private bool valid;
+        private int lastStatus;
         private string status = "not checked";
 
         public License(LicenseConfig config)
@@ -113,7 +114,7 @@ namespace AppleTvRemote
                 Refuse("no licence key activated");
                 return;
             }
-            if (!Ask(key) && LastStatus >= 400 && LastStatus < 500)
+            if (!Ask(key) && lastStatus >= 400 && lastStatus < 500)
             {
                 config.qm(FilePath);
             }
@@ -141,8 +142,6 @@ namespace AppleTvRemote
             }
         }
 
-        private int LastStatus;
-
         private bool Ask(string key)
         {
             Dictionary<string, string> request = new Dictionary<string, string>
@@ -155,7 +154,7 @@ namespace AppleTvRemote
             };
             string url = (config.B ?? string.Empty).TrimEnd('/') + "/" + (config.b ?? string.Empty).TrimStart('/');
             ActivationResult result = config.qf(url, System.Text.Json.JsonSerializer.Serialize(request));
-            LastStatus = result.A;
+            lastStatus = result.A;
             if (result.A >= 200 && result.A < 300)
             {
                 lock (sync)
