@@ -46,8 +46,6 @@ namespace Crestron.SimplSharp
 
     public enum ConsoleAccessLevelEnum
     {
-        AccessAdministrator,
-        AccessProgrammer,
         AccessOperator
     }
 
