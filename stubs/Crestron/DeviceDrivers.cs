@@ -144,32 +144,18 @@ namespace Crestron.DeviceDrivers.SDK
     {
     }
 
+    /// <summary>What a configuration step refused; the stand-in host only tells it from none.</summary>
     public sealed class ConfigurationItemErrors
     {
-        public ConfigurationItemErrors(IDictionary<string, string> errors)
-        {
-            Errors = errors;
-        }
-
-        public IDictionary<string, string> Errors { get; private set; }
     }
 
+    /// <summary>What a configuration controller is made from; the stand-in's controllers need nothing of it.</summary>
     public sealed class DataDrivenConfigurationControllerArgs
     {
-        private DataDrivenConfigurationControllerArgs(DriverControllerCreationArgs creationArgs, string entityId)
-        {
-            CreationArgs = creationArgs;
-            EntityId = entityId;
-        }
-
-        public DriverControllerCreationArgs CreationArgs { get; private set; }
-
-        public string EntityId { get; private set; }
-
         public static DataDrivenConfigurationControllerArgs FromResources(DriverControllerCreationArgs creationArgs,
             DriverImplementationResources resources, string entityId)
         {
-            return new DataDrivenConfigurationControllerArgs(creationArgs, entityId);
+            return new DataDrivenConfigurationControllerArgs();
         }
     }
 
@@ -186,39 +172,22 @@ namespace Crestron.DeviceDrivers.SDK
             IDictionary<string, DriverEntityValue?> values);
     }
 
-    /// <summary>
-    /// Hands applied values to the driver's delegate, after the optional check; the optional
-    /// listener hears of values applied without errors.
-    /// </summary>
+    /// <summary>Hands the values that the host applies to the driver's delegate.</summary>
     public sealed class DelegateDataDrivenConfigurationController : DataDrivenConfigurationController
     {
         private readonly Func<ApplyConfigurationAction, string, IDictionary<string, DriverEntityValue?>, ConfigurationItemErrors> apply;
-        private readonly Func<string, IDictionary<string, DriverEntityValue?>, ConfigurationItemErrors> check;
-        private readonly Action<string, IDictionary<string, DriverEntityValue?>> applied;
 
         public DelegateDataDrivenConfigurationController(DataDrivenConfigurationControllerArgs args,
             Func<ApplyConfigurationAction, string, IDictionary<string, DriverEntityValue?>, ConfigurationItemErrors> apply,
-            Func<string, IDictionary<string, DriverEntityValue?>, ConfigurationItemErrors> check,
-            Action<string, IDictionary<string, DriverEntityValue?>> applied)
+            Delegate validate, Delegate stored)
         {
             this.apply = apply;
-            this.check = check;
-            this.applied = applied;
         }
 
         public override ConfigurationItemErrors ApplyConfiguration(ApplyConfigurationAction action, string stepId,
             IDictionary<string, DriverEntityValue?> values)
         {
-            ConfigurationItemErrors errors = check == null ? null : check(stepId, values);
-            if (errors == null)
-            {
-                errors = apply(action, stepId, values);
-            }
-            if (errors == null && applied != null)
-            {
-                applied(stepId, values);
-            }
-            return errors;
+            return apply(action, stepId, values);
         }
     }
 }

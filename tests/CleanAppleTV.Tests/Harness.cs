@@ -185,7 +185,6 @@ namespace CleanAppleTV.Tests
     {
         public readonly AppleTvV2Entity Entity;
         public readonly string DataDirectory;
-        public readonly List<KeyValuePair<string, DriverEntityValue>> Changes = new List<KeyValuePair<string, DriverEntityValue>>();
 
         public readonly string Root;
 
@@ -194,7 +193,6 @@ namespace CleanAppleTV.Tests
             Root = Harness.NewProcessorRoot(copyRoot);
             DataDirectory = dataDirectory ?? Path.Combine(Path.GetTempPath(), "cleanappletv-tests", "no-driver-data");
             Entity = new AppleTvV2Entity(new DriverControllerCreationArgs(DataDirectory), new DriverImplementationResources());
-            Entity.PropertyChanged += (id, value) => { lock (Changes) Changes.Add(new KeyValuePair<string, DriverEntityValue>(id, value)); };
         }
 
         public void Configure(Func<string> item, string value)
