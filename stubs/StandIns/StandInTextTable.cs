@@ -58,6 +58,8 @@ namespace StandIns
             cache[682] = "X2";
             // The field separator of the loopback protocol, where BoxIdFor keeps '|' out of box ids.
             cache[97] = "|";
+            // The search pattern that lists the bundled icons, whose names the code then checks.
+            cache[84] = "*";
             // The screen-id marker of the deep-link console command, which skips four characters.
             cache[26] = "s026";
             // The start of the catalog's launch links, which LaunchUri takes only as absolute

@@ -363,7 +363,6 @@ namespace CleanAppleTV.Tests
             {
                 TextTable.Cache = (string[])cache.Clone();
                 TextTable.Cache[83] = published;
-                TextTable.Cache[84] = "*.png";
                 using (new Driver(data))
                 {
                     Assert.Equal(new[] { TextTable.aq() + "a.png", TextTable.aR() + "b.png" }, Directory.GetFiles(published).Select(Path.GetFileName).OrderBy(n => n));
