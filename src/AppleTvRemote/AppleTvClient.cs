@@ -286,6 +286,11 @@ namespace AppleTvRemote
             {
             }
             _address = value;
+            // The service found for the previous address is forgotten, so Start, Refresh and
+            // Resume wait for discovery of the new device instead of reconnecting to the old one.
+            IsAuthenticatedFlag = false;
+            _host = null;
+            _port = 0;
             Connect(_address);
         }
 

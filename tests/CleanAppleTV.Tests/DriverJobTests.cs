@@ -70,6 +70,11 @@ namespace CleanAppleTV.Tests
                 Assert.True(Harness.WaitForDevice(mark, "driver connected"));
                 Assert.Contains(Harness.ConsoleSince(console), line => line.Contains(TextTable.GA() + Harness.BoxName + TextTable.Ga()));
                 Assert.Equal(StandIns.StandInTextTable.AppleTvAddress, driver.Client.Host);
+                // Another target that nothing answers: resuming must not reconnect to the old box.
+                driver.Configure(TextTable.W, "Another Room");
+                mark = Harness.DeviceMark;
+                driver.Client.Resume();
+                Assert.False(Harness.WaitForDevice(mark, "driver connected", 1500));
             }
         }
 
