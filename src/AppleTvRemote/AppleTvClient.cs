@@ -633,11 +633,17 @@ namespace AppleTvRemote
             }
             SendEncrypted(command, PayloadCodec.EncodeMessage(command, 2, sequence, payload));
             signaled = pending.Signal.WaitOne(timeout);
+            bool removed;
             lock (_pendingRequests)
             {
                 // The entry is removed on both the signaled and the timed-out path. A late
                 // response then finds no entry and is ignored.
-                _pendingRequests.Remove(sequence);
+                removed = _pendingRequests.Remove(sequence);
+            }
+            // The event is released unless the receive callback took the entry and may still set it.
+            if (signaled || removed)
+            {
+                pending.Signal.Dispose();
             }
             if (!signaled)
             {
@@ -1071,8 +1077,16 @@ namespace AppleTvRemote
             // treats id 0 as "no id" and _listRequestId uses 0 for "no list request". At the top,
             // int.MaxValue % int.MaxValue + 1 = 1, so the counter wraps without overflowing.
             // CloseSocket resets it to 0, so the first id on each connection is 1.
-            _sequence = _sequence % int.MaxValue + 1;
-            return _sequence;
+            // Callers on user threads and the receive callback take ids at the same time, so the
+            // step is made atomically.
+            int current, next;
+            do
+            {
+                current = _sequence;
+                next = current % int.MaxValue + 1;
+            }
+            while (Interlocked.CompareExchange(ref _sequence, next, current) != current);
+            return next;
         }
 
         private void SendInitialRequest()

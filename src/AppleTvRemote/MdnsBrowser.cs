@@ -84,6 +84,8 @@ namespace AppleTvRemote {
                 // OnDataReceived.
                 if (socketErrorCodes != SocketErrorCodes.SOCKET_OK && socketErrorCodes != SocketErrorCodes.SOCKET_OPERATION_PENDING)
                 {
+                    this.server.Dispose();
+                    this.server = null;
                     throw new ApplicationException(Resources.TextTable.GC() + socketErrorCodes.ToString());
                 }
                 // First periodic query after 1 second, then every 30 seconds.

@@ -863,8 +863,9 @@ namespace CleanAppleTV
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                ErrorLog.Error(ex.ToString());
             }
         }
 
@@ -1192,6 +1193,7 @@ namespace CleanAppleTV
                 NotifyPropertyChanged(TextTable.am(), CreateValueForEntries(MediaDeviceConnectors));
                 NotifyPropertyChanged(TextTable.aN(),
                     CreateValueForEntries(MediaDeviceAvailableRoutes));
+                NotifyPropertyChanged(TextTable.aC(), CreateValueForEntries(MediaDeviceActiveRoutes));
             }
         }
 
