@@ -94,7 +94,7 @@ namespace AppleTvRemote
         /// <summary>
         /// Gets a value indicating whether the TCP connection is up.
         /// </summary>
-        public bool IsConnectedFlag
+        public bool IsConnected
         {
             get { return _isConnected; }
             private set { _isConnected = value; }
@@ -112,7 +112,7 @@ namespace AppleTvRemote
         /// <summary>
         /// Gets a value indicating whether encrypted data has been received on the session.
         /// </summary>
-        public bool IsPairedFlag
+        public bool IsSessionOpen
         {
             get { return _isSessionOpen; }
             private set { _isSessionOpen = value; }
@@ -121,7 +121,7 @@ namespace AppleTvRemote
         /// <summary>
         /// Gets a value indicating whether a device service has been discovered.
         /// </summary>
-        public bool IsAuthenticatedFlag
+        public bool HasService
         {
             get { return _hasService; }
             private set { _hasService = value; }
@@ -138,7 +138,7 @@ namespace AppleTvRemote
         /// <summary>
         /// Gets a value indicating whether pairing is required.
         /// </summary>
-        public bool IsIdle
+        public bool IsPairingRequired
         {
             get { return _pairingRequired; }
         }
@@ -146,7 +146,7 @@ namespace AppleTvRemote
         /// <summary>
         /// Gets a value indicating whether the driver is waiting for PIN input or a pairing step.
         /// </summary>
-        public bool IsBusy
+        public bool IsAwaitingInput
         {
             get { return _awaitingInput; }
         }
@@ -178,7 +178,7 @@ namespace AppleTvRemote
         /// <summary>
         /// Gets a value indicating whether a pairing challenge is ready for PIN entry.
         /// </summary>
-        public bool IsPayloadReady
+        public bool IsAwaitingPin
         {
             // This mirrors the checks in SubmitPin: a connected socket, a stored challenge of at
             // least 400 bytes, and no PIN sent yet for it.
@@ -188,7 +188,7 @@ namespace AppleTvRemote
         /// <summary>
         /// Gets the names of the listed apps.
         /// </summary>
-        public List<string> GetNames
+        public List<string> AppNames
         {
             get
             {
@@ -206,46 +206,46 @@ namespace AppleTvRemote
         /// <summary>
         /// Gets the name of a listed app.
         /// </summary>
-        /// <param name="r">Zero-based app index.</param>
+        /// <param name="index">Zero-based app index.</param>
         /// <returns>App name or empty string.</returns>
-        public string GetName(int r)
+        public string GetName(int index)
         {
-            if (r < 0 || r >= _items.Count)
+            if (index < 0 || index >= _items.Count)
             {
                 return string.Empty;
             }
 
-            return _items[r].Name ?? string.Empty;
+            return _items[index].Name ?? string.Empty;
         }
 
         /// <summary>
         /// Gets the identifier of a listed app.
         /// </summary>
-        /// <param name="r">Zero-based app index.</param>
+        /// <param name="index">Zero-based app index.</param>
         /// <returns>App identifier or empty string.</returns>
-        public string GetId(int r)
+        public string GetId(int index)
         {
-            if (r < 0 || r >= _items.Count)
+            if (index < 0 || index >= _items.Count)
             {
                 return string.Empty;
             }
 
-            return _items[r].Model ?? string.Empty;
+            return _items[index].Id ?? string.Empty;
         }
 
         /// <summary>
         /// Gets the description of a listed app.
         /// </summary>
-        /// <param name="r">Zero-based app index.</param>
+        /// <param name="index">Zero-based app index.</param>
         /// <returns>App description.</returns>
-        public string GetDescription(int r)
+        public string GetDescription(int index)
         {
-            if (r < 0 || r >= _items.Count)
+            if (index < 0 || index >= _items.Count)
             {
                 return TextTable.DZ();
             }
 
-            return _items[r].Serial ?? TextTable.DZ();
+            return _items[index].Description ?? TextTable.DZ();
         }
 
         /// <summary>
@@ -286,9 +286,9 @@ namespace AppleTvRemote
             {
             }
             _address = value;
-            // The service found for the previous address is forgotten, so Start, Refresh and
+            // The service found for the previous address is forgotten, so StartPairing, Refresh and
             // Resume wait for discovery of the new device instead of reconnecting to the old one.
-            IsAuthenticatedFlag = false;
+            HasService = false;
             _host = null;
             _port = 0;
             Connect(_address);
@@ -351,7 +351,7 @@ namespace AppleTvRemote
         /// <summary>
         /// Starts pairing with the device.
         /// </summary>
-        public void Start()
+        public void StartPairing()
         {
             lock (_sync)
             {
@@ -487,7 +487,7 @@ namespace AppleTvRemote
         /// <summary>
         /// Deletes stored credentials and marks pairing as required.
         /// </summary>
-        public void Stop()
+        public void Unpair()
         {
             lock (_sync)
             {
@@ -499,7 +499,7 @@ namespace AppleTvRemote
                 }
                 ResetPairingState();
                 IsReady = false;
-                IsPairedFlag = false;
+                IsSessionOpen = false;
                 _awaitingInput = false;
                 _pairingRequired = true;
                 _status = TextTable.dq();
@@ -520,8 +520,8 @@ namespace AppleTvRemote
                 return;
             }
             DeviceInfo item = _items[index];
-            LogFormat(TextTable.dS(), index, item.Name, item.Model);
-            LaunchApp(item.Name, item.Model);
+            LogFormat(TextTable.dS(), index, item.Name, item.Id);
+            LaunchApp(item.Name, item.Id);
         }
 
         /// <summary>
@@ -544,7 +544,7 @@ namespace AppleTvRemote
 
         private void LaunchApp(string name, string id)
         {
-            if (!IsPairedFlag || _channel == null)
+            if (!IsSessionOpen || _channel == null)
             {
                 LogFormat(TextTable.dT(), name);
                 return;
@@ -574,7 +574,7 @@ namespace AppleTvRemote
         /// <param name="name">Optional app name.</param>
         public void LaunchUri(string uri, string name = null)
         {
-            if (!IsPairedFlag || _channel == null)
+            if (!IsSessionOpen || _channel == null)
             {
                 Log(TextTable.dv());
                 return;
@@ -707,10 +707,10 @@ namespace AppleTvRemote
         /// <param name="clearFirst">True to clear the field first.</param>
         /// <param name="result">Result description.</param>
         /// <returns>True when the text was sent.</returns>
-        public bool TryAuthenticate(string text, bool clearFirst, out string result)
+        public bool TryEnterText(string text, bool clearFirst, out string result)
         {
             result = string.Empty;
-            if (!IsPairedFlag || _channel == null)
+            if (!IsSessionOpen || _channel == null)
             {
                 result = TextTable.EH();
                 return false;
@@ -788,7 +788,7 @@ namespace AppleTvRemote
         /// <param name="action">Press or release.</param>
         public void SendHidAction(CleanAppleTV.HidCommand command, CleanAppleTV.HidAction action)
         {
-            if (!IsPairedFlag)
+            if (!IsSessionOpen)
             {
                 LogFormat(TextTable.Es(), action, command, _status);
                 return;
@@ -868,7 +868,7 @@ namespace AppleTvRemote
         {
             // A fade needs an open session, a channel and a live socket. It returns false without
             // sending anything otherwise.
-            if (!IsPairedFlag || _channel == null || !IsSocketConnected())
+            if (!IsSessionOpen || _channel == null || !IsSocketConnected())
             {
                 return false;
             }
@@ -916,7 +916,7 @@ namespace AppleTvRemote
         /// <summary>
         /// Requests the app list again.
         /// </summary>
-        public void PingDevice()
+        public void ReloadAppList()
         {
             RequestAppList();
             RaiseStateChanged();
@@ -955,7 +955,7 @@ namespace AppleTvRemote
                 LogFormat(TextTable.eA(), name, _items.Count);
                 return;
             }
-            LaunchApp(match.Name, match.Model);
+            LaunchApp(match.Name, match.Id);
         }
 
         /// <summary>
@@ -988,7 +988,7 @@ namespace AppleTvRemote
             Disconnect();
             // A reconnect is made directly only when a service was discovered with a usable host
             // and port. Otherwise discovery is restarted.
-            if (IsAuthenticatedFlag && !string.IsNullOrEmpty(_host) && _port > 0)
+            if (HasService && !string.IsNullOrEmpty(_host) && _port > 0)
             {
                 ConnectTo(_host, _port);
                 return;
@@ -1021,10 +1021,10 @@ namespace AppleTvRemote
                 _browser.Dispose();
                 _browser = null;
             }
-            IsConnectedFlag = false;
+            IsConnected = false;
             IsReady = false;
-            IsPairedFlag = false;
-            IsAuthenticatedFlag = false;
+            IsSessionOpen = false;
+            HasService = false;
             _awaitingInput = false;
             _pairingRequired = false;
             _status = TextTable.ec();
@@ -1042,7 +1042,7 @@ namespace AppleTvRemote
             // Resume steps to the furthest point it can: with an open session it requests the list
             // once; with a connected socket it reruns verify; with a known service it reconnects;
             // otherwise it restarts discovery.
-            if (IsPairedFlag)
+            if (IsSessionOpen)
             {
                 Log(TextTable.eD());
                 if (!_listRequested)
@@ -1061,7 +1061,7 @@ namespace AppleTvRemote
                 BeginVerify();
                 return;
             }
-            if (IsAuthenticatedFlag && !string.IsNullOrEmpty(_host) && _port > 0)
+            if (HasService && !string.IsNullOrEmpty(_host) && _port > 0)
             {
                 LogFormat(TextTable.ee(), _host, _port);
                 ConnectTo(_host, _port);
@@ -1137,8 +1137,8 @@ namespace AppleTvRemote
                 // The same host and port reported again on a live socket is ignored. Any other
                 // discovery result, including the same service with a dead socket, reconnects. The
                 // lock is held across ConnectTo.
-                bool sameService = IsAuthenticatedFlag && string.Equals(_host, args.Address, StringComparison.OrdinalIgnoreCase) && _port == args.Port;
-                IsAuthenticatedFlag = true;
+                bool sameService = HasService && string.Equals(_host, args.Address, StringComparison.OrdinalIgnoreCase) && _port == args.Port;
+                HasService = true;
                 _host = args.Address;
                 _port = args.Port;
                 LogFormat(TextTable.eJ(), args.Name, args.Address, args.Port);
@@ -1180,9 +1180,9 @@ namespace AppleTvRemote
             catch (Exception ex)
             {
                 LogFormat(TextTable.el(), ex.ToString());
-                IsConnectedFlag = false;
+                IsConnected = false;
                 IsReady = false;
-                IsPairedFlag = false;
+                IsSessionOpen = false;
                 _status = TextTable.eM();
                 RaiseStateChanged();
             }
@@ -1192,7 +1192,7 @@ namespace AppleTvRemote
         {
             try
             {
-                if (!IsPairedFlag || _channel == null)
+                if (!IsSessionOpen || _channel == null)
                 {
                     Log(TextTable.em());
                     return;
@@ -1238,9 +1238,9 @@ namespace AppleTvRemote
             // All per-connection session state is cleared even if closing the socket threw: the
             // channel, the key exchange, the sequence counter, the start-up flags and the buffer.
             // The pairing challenge survives unless resetPairing is true.
-            IsConnectedFlag = false;
+            IsConnected = false;
             IsReady = false;
-            IsPairedFlag = false;
+            IsSessionOpen = false;
             _keyExchange = null;
             _channel = null;
             _sequence = 0;
@@ -1261,12 +1261,12 @@ namespace AppleTvRemote
         private void OnSocketStatusChange(TCPClient client, SocketStatus status)
         {
             // Connected is computed from the client's own status rather than the 'status'
-            // argument. Any status change, connected or not, drops IsReady and IsPairedFlag until
+            // argument. Any status change, connected or not, drops IsReady and IsSessionOpen until
             // verify and the first decrypted frame set them again.
             bool connected = client != null && client.ClientStatus == SocketStatus.SOCKET_STATUS_CONNECTED;
-            IsConnectedFlag = connected;
+            IsConnected = connected;
             IsReady = false;
-            IsPairedFlag = false;
+            IsSessionOpen = false;
             LogFormat(TextTable.eo(), _address, status, connected);
             if (connected)
             {
@@ -1305,7 +1305,7 @@ namespace AppleTvRemote
             if (!_store.HasCredentials)
             {
                 IsReady = false;
-                IsPairedFlag = false;
+                IsSessionOpen = false;
                 _pairingRequired = true;
                 _awaitingInput = false;
                 _status = TextTable.eq();
@@ -1331,7 +1331,7 @@ namespace AppleTvRemote
         private void StartPairVerify()
         {
             IsReady = false;
-            IsPairedFlag = false;
+            IsSessionOpen = false;
             if (_store == null || !_store.HasCredentials)
             {
                 _pairingRequired = true;
@@ -1579,11 +1579,11 @@ namespace AppleTvRemote
                         return;
                     }
                     // The channel is created only after ToNonce has processed the final fields.
-                    // IsReady turns true here, but IsPairedFlag stays false until an encrypted
+                    // IsReady turns true here, but IsSessionOpen stays false until an encrypted
                     // frame decrypts.
                     _keyExchange.ToNonce(fields);
                     IsReady = true;
-                    IsPairedFlag = false;
+                    IsSessionOpen = false;
                     _channel = new SecureChannel(_keyExchange.SharedSecret);
                     _pairingRequired = false;
                     _awaitingInput = false;
@@ -1769,7 +1769,7 @@ namespace AppleTvRemote
             _status = TextTable.fA();
             _awaitingInput = true;
             IsReady = false;
-            IsPairedFlag = false;
+            IsSessionOpen = false;
             SendPairingExchange();
             RaiseStateChanged();
         }
@@ -1832,7 +1832,7 @@ namespace AppleTvRemote
                 }
                 // Credentials are saved only after the final response has been processed. If
                 // ProcessResponse throws, nothing is written. The connection is not verified here:
-                // IsReady and IsPairedFlag stay false until a later verify.
+                // IsReady and IsSessionOpen stay false until a later verify.
                 _signedSession.ProcessResponse(fields);
                 if (_store == null)
                 {
@@ -1854,7 +1854,7 @@ namespace AppleTvRemote
                 _awaitingInput = false;
                 _status = TextTable.fh();
                 IsReady = false;
-                IsPairedFlag = false;
+                IsSessionOpen = false;
                 Log(TextTable.fI());
                 Log(TextTable.fi());
                 RaiseStateChanged();
@@ -1888,13 +1888,13 @@ namespace AppleTvRemote
                     Log(TextTable.fK());
                     return;
                 }
-                // The first frame that decrypts is what marks the session open. IsPairedFlag
+                // The first frame that decrypts is what marks the session open. IsSessionOpen
                 // becomes true only here and never on key exchange alone, so commands that need
-                // IsPairedFlag wait for real traffic from the device.
+                // IsSessionOpen wait for real traffic from the device.
                 byte[] plain = _channel.Decrypt(frame.Version, frame.Payload);
                 HandleMessage(plain);
                 IsReady = true;
-                IsPairedFlag = true;
+                IsSessionOpen = true;
                 _status = TextTable.fk();
                 // Each successive decrypted frame advances one step of the start-up sequence:
                 // first the probe, then the info request, then the app list. Each step returns
@@ -1928,7 +1928,7 @@ namespace AppleTvRemote
             }
             catch (Exception ex)
             {
-                IsPairedFlag = false;
+                IsSessionOpen = false;
                 _status = TextTable.fM();
                 LogFormat(TextTable.fm(), ex.ToString());
                 RaiseStateChanged();
@@ -2069,8 +2069,8 @@ namespace AppleTvRemote
                 {
                     DeviceInfo item = new DeviceInfo();
                     item.Name = name;
-                    item.Model = id;
-                    item.Serial = GetAppDescription(id, name);
+                    item.Id = id;
+                    item.Description = GetAppDescription(id, name);
                     _items.Add(item);
                     // Every entry goes into the list, but the lookup maps keep only the first item
                     // for a duplicate name or id, so lookups by name or id return that earlier
@@ -2249,28 +2249,28 @@ namespace AppleTvRemote
         /// <summary>
         /// Forwards pairing store messages from construction to the log.
         /// </summary>
-        /// <param name="r">The message to log.</param>
-        void ForwardStoreLog(string r)
+        /// <param name="message">The message to log.</param>
+        void ForwardStoreLog(string message)
         {
-            Log(r);
+            Log(message);
         }
 
         /// <summary>
         /// Forwards pairing store messages from connecting to the log.
         /// </summary>
-        /// <param name="r">The message to log.</param>
-        void ForwardConnectLog(string r)
+        /// <param name="message">The message to log.</param>
+        void ForwardConnectLog(string message)
         {
-            Log(r);
+            Log(message);
         }
 
         /// <summary>
         /// Forwards pairing store messages from saving credentials to the log.
         /// </summary>
-        /// <param name="r">The message to log.</param>
-        void ForwardSaveLog(string r)
+        /// <param name="message">The message to log.</param>
+        void ForwardSaveLog(string message)
         {
-            Log(r);
+            Log(message);
         }
 
         /// <summary>

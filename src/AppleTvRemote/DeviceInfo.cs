@@ -1,12 +1,12 @@
 namespace AppleTvRemote {
     /// <summary>
-    /// Plain holder for a device's name, model and serial; no checks are applied.
+    /// Plain holder for a listed app's name, id and description; no checks are applied.
     /// </summary>
     internal sealed class DeviceInfo {
         public string Name;
 
-        public string Model;
+        public string Id;
 
-        public string Serial;
+        public string Description;
     }
 }

@@ -316,7 +316,7 @@ namespace CleanAppleTV
                 // This refuses to start without pairing, without a target, or while a previous
                 // switcher run still owns the timer. Only one sequence per instance can run at a
                 // time.
-                if (!_client.IsPairedFlag ||
+                if (!_client.IsSessionOpen ||
                     string.IsNullOrWhiteSpace(_targetName) ||
                     (_switcherTimer != null && !_switcherTimer.Disposed))
                 {
@@ -368,7 +368,7 @@ namespace CleanAppleTV
 
             // A step is still used up when the client is not paired. That step is then skipped and
             // not retried.
-            if (!_client.IsPairedFlag)
+            if (!_client.IsSessionOpen)
             {
                 return;
             }
@@ -575,7 +575,7 @@ namespace CleanAppleTV
             {
                 // The PIN is consumed once and cleared under the lock, so two state changes cannot
                 // submit it twice.
-                if (!_client.IsPayloadReady || string.IsNullOrWhiteSpace(_pendingPin))
+                if (!_client.IsAwaitingPin || string.IsNullOrWhiteSpace(_pendingPin))
                 {
                     return;
                 }
@@ -800,7 +800,7 @@ namespace CleanAppleTV
                     timedOut = true;
                     ClearWakeLocked();
                 }
-                else if (!_client.IsPairedFlag)
+                else if (!_client.IsSessionOpen)
                 {
                     _wakeSent = false;
                     if ((now - _lastConnectAttemptUtc).TotalSeconds >= 3)
@@ -854,7 +854,7 @@ namespace CleanAppleTV
                     {
                         SetPowerState(DevicePowerState.On);
                     }
-                    if (_client.IsPairedFlag)
+                    if (_client.IsSessionOpen)
                     {
                         if (deepLinkUrl != null)
                             _client.LaunchUri(deepLinkUrl, null);
@@ -1000,7 +1000,7 @@ namespace CleanAppleTV
                     }
 
                     ReleaseHeldLocked();
-                    if (!_client.IsPairedFlag)
+                    if (!_client.IsSessionOpen)
                     {
                         return;
                     }
@@ -1013,7 +1013,7 @@ namespace CleanAppleTV
                 }
 
                 ReleaseHeldLocked();
-                if (_client.IsPairedFlag)
+                if (_client.IsSessionOpen)
                 {
                     _client.PressKey(key);
                 }
@@ -1047,7 +1047,7 @@ namespace CleanAppleTV
 
             HidCommand heldKey = _heldKey.Value;
             _heldKey = null;
-            if (_client.IsPairedFlag)
+            if (_client.IsSessionOpen)
             {
                 _client.SendHidAction(heldKey, HidAction.Release);
             }
@@ -1511,7 +1511,7 @@ namespace CleanAppleTV
             }
 
             SendMenuButton(key, function);
-            if (!_client.IsPairedFlag)
+            if (!_client.IsSessionOpen)
             {
                 return TextTable.Bk();
             }
@@ -1643,7 +1643,7 @@ namespace CleanAppleTV
                 target = _targetName;
             }
 
-            return TextTable.Bs() + (target ?? TextTable.BT()) + TextTable.Bt() + _client.IsPairedFlag +
+            return TextTable.Bs() + (target ?? TextTable.BT()) + TextTable.Bt() + _client.IsSessionOpen +
                 TextTable.BU() + DevicePowerState + TextTable.Bu() + (_client.Host ?? TextTable.BV());
         }
 
@@ -1740,7 +1740,7 @@ namespace CleanAppleTV
             // first. If pairing is still missing after that, the power state is Off but no key is
             // sent.
             _client.Resume();
-            if (_client.IsPairedFlag)
+            if (_client.IsSessionOpen)
             {
                 _client.SendHidAction(HidCommand.Sleep, HidAction.Release);
             }
@@ -1877,7 +1877,7 @@ namespace CleanAppleTV
         /// </summary>
         private bool CloseFrontApp(int switcherMs, int serial)
         {
-            if (!_client.IsPairedFlag)
+            if (!_client.IsSessionOpen)
             {
                 return false;
             }
@@ -1908,11 +1908,11 @@ namespace CleanAppleTV
                 bool pending;
                 lock (_sync)
                     pending = _wakePending;
-                if (!pending && _client.IsPairedFlag)
+                if (!pending && _client.IsSessionOpen)
                     break;
                 if (!SearchPause(200, serial)) return TextTable.bp();
             }
-            if (!_client.IsPairedFlag)
+            if (!_client.IsSessionOpen)
             {
                 return TextTable.bQ();
             }
@@ -1946,10 +1946,10 @@ namespace CleanAppleTV
 
             string result;
             // Typing is retried once after 3 s before the key list is reported as failed.
-            if (!_client.TryAuthenticate(plan.Query, true, out result))
+            if (!_client.TryEnterText(plan.Query, true, out result))
             {
                 if (!SearchPause(3000, serial)) return TextTable.bp();
-                if (!_client.TryAuthenticate(plan.Query, true, out result))
+                if (!_client.TryEnterText(plan.Query, true, out result))
                 {
                     return TextTable.bR() + string.Join(TextTable.br(), plan.Keys) + TextTable.C() + result;
                 }
@@ -1973,7 +1973,7 @@ namespace CleanAppleTV
 
         private string CompanionClose()
         {
-            if (!_client.IsPairedFlag)
+            if (!_client.IsSessionOpen)
             {
                 return TextTable.Bk();
             }
@@ -2228,7 +2228,7 @@ namespace CleanAppleTV
                 return TextTable.bU();
             }
 
-            if (!_client.IsPairedFlag)
+            if (!_client.IsSessionOpen)
             {
                 return TextTable.Bk();
             }
@@ -2238,7 +2238,7 @@ namespace CleanAppleTV
             var thread = new Thread(delegate ()
             {
                 string result;
-                bool ok = _client.TryAuthenticate(text, true, out result);
+                bool ok = _client.TryEnterText(text, true, out result);
                 ErrorLog.Notice(TextTable.iS() + (ok ? TextTable.BL() : TextTable.Bh()) + result);
             })
             {

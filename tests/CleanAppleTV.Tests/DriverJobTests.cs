@@ -103,7 +103,7 @@ namespace CleanAppleTV.Tests
                 List<string> seen = Harness.DeviceSince(mark).Where(line => line.StartsWith("Pair-verify") || line.StartsWith("Session")).ToList();
                 Assert.Equal(new[] { "Pair-verify: started", "Session: session start", "Session: probe", "Session: info request", "Session: app list request" },
                     seen.Where(line => !line.Contains("session open")).ToArray());
-                Assert.True(driver.Client.IsPairedFlag);
+                Assert.True(driver.Client.IsSessionOpen);
             }
         }
 

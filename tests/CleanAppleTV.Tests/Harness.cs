@@ -222,7 +222,7 @@ namespace CleanAppleTV.Tests
         {
             int mark = Harness.DeviceMark;
             Configure(TextTable.W, Harness.BoxName);
-            if (!Harness.WaitForDevice(mark, "PIN") || !Harness.WaitFor(() => Client.IsPayloadReady))
+            if (!Harness.WaitForDevice(mark, "PIN") || !Harness.WaitFor(() => Client.IsAwaitingPin))
             {
                 return false;
             }
