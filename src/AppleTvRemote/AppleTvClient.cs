@@ -1578,10 +1578,10 @@ namespace AppleTvRemote
                         RaiseStateChanged();
                         return;
                     }
-                    // The channel is created only after ToNonce has processed the final fields.
+                    // The channel is created only after CheckFinalReply has processed the final fields.
                     // IsReady turns true here, but IsSessionOpen stays false until an encrypted
                     // frame decrypts.
-                    _keyExchange.ToNonce(fields);
+                    _keyExchange.CheckFinalReply(fields);
                     IsReady = true;
                     IsSessionOpen = false;
                     _channel = new SecureChannel(_keyExchange.SharedSecret);
@@ -1844,11 +1844,11 @@ namespace AppleTvRemote
                 }
                 PairingCredentials credentials = new PairingCredentials();
                 credentials.Identifier = _address;
-                credentials.Endpoint = _signedSession.PeerName;
-                credentials.KeyMaterial = _signedSession.PeerKey;
-                credentials.DisplayName = _signedSession.SessionId;
-                credentials.Certificate = _signedSession.PublicKey;
-                credentials.Signature = _signedSession.PrivateKey;
+                credentials.DeviceId = _signedSession.PeerName;
+                credentials.DeviceKey = _signedSession.PeerKey;
+                credentials.ClientId = _signedSession.ClientId;
+                credentials.PublicKey = _signedSession.PublicKey;
+                credentials.PrivateKey = _signedSession.PrivateKey;
                 _store.Save(credentials);
                 _pairingRequired = false;
                 _awaitingInput = false;

@@ -57,13 +57,13 @@ namespace AppleTvRemote
 			{
 				throw new ArgumentNullException(TextTable.GM());
 			}
-			// Signature is used as the Ed25519 private key and KeyMaterial as the device's public
-			// key, so both must be present before a session starts.
-			if (_identity.Signature == null || _identity.Signature.Length == 0)
+			// PrivateKey is our Ed25519 private key and DeviceKey the device's public key, so both
+			// must be present before a session starts.
+			if (_identity.PrivateKey == null || _identity.PrivateKey.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gP());
 			}
-			if (_identity.KeyMaterial == null || _identity.KeyMaterial.Length == 0)
+			if (_identity.DeviceKey == null || _identity.DeviceKey.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gp());
 			}
@@ -137,10 +137,10 @@ namespace AppleTvRemote
 			if (!VerifyDeviceSignature(value4, value5, out successfulMode))
 			{
 				// The failure message reports key and signature lengths, never key bytes.
-				throw new ApplicationException(TextTable.gV() + System.Text.Encoding.UTF8.GetString(value4) + TextTable.gv() + identity.Endpoint + TextTable.gW() + ((devicePublicKey != null) ? devicePublicKey.Length : 0) + TextTable.gw() + ((ephemeralPublicKey != null) ? ephemeralPublicKey.Length : 0) + TextTable.gX() + ((value5 != null) ? value5.Length : 0));
+				throw new ApplicationException(TextTable.gV() + System.Text.Encoding.UTF8.GetString(value4) + TextTable.gv() + identity.DeviceId + TextTable.gW() + ((devicePublicKey != null) ? devicePublicKey.Length : 0) + TextTable.gw() + ((ephemeralPublicKey != null) ? ephemeralPublicKey.Length : 0) + TextTable.gX() + ((value5 != null) ? value5.Length : 0));
 			}
-			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(identity.DisplayName);
-			// Our signature covers our public key, our display name and the device key, in that
+			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(identity.ClientId);
+			// Our signature covers our public key, our client id and the device key, in that
 			// order.
 			byte[] msg = Concat(new byte[3][]
 			{
@@ -157,7 +157,7 @@ namespace AppleTvRemote
 			// Same session key as the decryption above but a different nonce string, so the two
 			// directions never share a keystream.
 			byte[] data = Encrypt(sessionKey, BuildNonce(TextTable.gx()), m);
-			// State 3 carries our proof; ToNonce then expects state 4.
+			// State 3 carries our proof; CheckFinalReply then expects state 4.
 			return TlvCodec.Serialize(new TlvEntry[2]
 			{
 				new TlvEntry((byte)6, new byte[1] { 3 }),
@@ -168,9 +168,9 @@ namespace AppleTvRemote
 		private bool VerifyDeviceSignature(byte[] deviceIdentifier, byte[] deviceSignature, out string successfulMode)
 		{
 			successfulMode = string.Empty;
-			// A null endpoint becomes empty bytes, so the last two orders then reduce to just the
+			// A null device id becomes empty bytes, so the last two orders then reduce to just the
 			// two keys.
-			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(identity.Endpoint ?? string.Empty);
+			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(identity.DeviceId ?? string.Empty);
 			if (TryMode(TextTable.gY(), Concat(new byte[3][]
 			{
 				devicePublicKey,
@@ -261,7 +261,7 @@ namespace AppleTvRemote
 		/// Checks the final reply: an error tag wins over the state check, and anything but state 4
 		/// fails.
 		/// </summary>
-		public void ToNonce(Dictionary<byte, byte[]> chunk)
+		public void CheckFinalReply(Dictionary<byte, byte[]> chunk)
 		{
 			if (chunk == null)
 			{
@@ -281,9 +281,9 @@ namespace AppleTvRemote
 
 		private bool Verify(byte[] msg, byte[] signature)
 		{
-			// The device signature must verify under the stored KeyMaterial, not the key sent in
+			// The device signature must verify under the stored DeviceKey, not the key sent in
 			// this exchange.
-			Ed25519PublicKeyParameters key = new Ed25519PublicKeyParameters(identity.KeyMaterial, 0);
+			Ed25519PublicKeyParameters key = new Ed25519PublicKeyParameters(identity.DeviceKey, 0);
 			Ed25519Signer ed25519Signer = new Ed25519Signer();
 			ed25519Signer.Init(false, key);
 			ed25519Signer.BlockUpdate(msg, 0, msg.Length);
@@ -292,7 +292,7 @@ namespace AppleTvRemote
 
 		private byte[] Sign(byte[] msg)
 		{
-			Ed25519PrivateKeyParameters key = new Ed25519PrivateKeyParameters(identity.Signature, 0);
+			Ed25519PrivateKeyParameters key = new Ed25519PrivateKeyParameters(identity.PrivateKey, 0);
 			Ed25519Signer ed25519Signer = new Ed25519Signer();
 			ed25519Signer.Init(true, key);
 			ed25519Signer.BlockUpdate(msg, 0, msg.Length);

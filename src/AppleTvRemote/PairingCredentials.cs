@@ -6,15 +6,15 @@ namespace AppleTvRemote {
         // Fields
         public string Identifier;
 
-        public string Endpoint;
+        public string DeviceId;
 
-        public byte[] KeyMaterial;
+        public byte[] DeviceKey;
 
-        public string DisplayName;
+        public string ClientId;
 
-        public byte[] Certificate;
+        public byte[] PublicKey;
 
-        public byte[] Signature;
+        public byte[] PrivateKey;
 
         public string Timestamp;
     }

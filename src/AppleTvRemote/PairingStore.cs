@@ -22,12 +22,12 @@ namespace AppleTvRemote {
         public PairingCredentials Credentials { get { return this.credentials; } private set { this.credentials = value; } }
 
         /// <summary>
-        /// True only when display name, endpoint and all three byte fields are non-empty;
+        /// True only when client id, device id and all three keys are non-empty;
         /// Identifier and Timestamp are not required.
         /// </summary>
         public bool HasCredentials {
             get {
-                return this.Credentials != null && !string.IsNullOrEmpty(this.Credentials.DisplayName) && !string.IsNullOrEmpty(this.Credentials.Endpoint) && this.Credentials.Certificate != null && this.Credentials.Certificate.Length != 0 && this.Credentials.Signature != null && this.Credentials.Signature.Length != 0 && this.Credentials.KeyMaterial != null && this.Credentials.KeyMaterial.Length != 0;
+                return this.Credentials != null && !string.IsNullOrEmpty(this.Credentials.ClientId) && !string.IsNullOrEmpty(this.Credentials.DeviceId) && this.Credentials.PublicKey != null && this.Credentials.PublicKey.Length != 0 && this.Credentials.PrivateKey != null && this.Credentials.PrivateKey.Length != 0 && this.Credentials.DeviceKey != null && this.Credentials.DeviceKey.Length != 0;
             }
         }
 
@@ -71,11 +71,11 @@ namespace AppleTvRemote {
                     }
                     PairingCredentials loaded = new PairingCredentials();
                     loaded.Identifier = GetString(dictionary, Resources.TextTable.W());
-                    loaded.Endpoint = GetString(dictionary, Resources.TextTable.Gh());
-                    loaded.KeyMaterial = GetBytes(dictionary, Resources.TextTable.GI());
-                    loaded.DisplayName = GetString(dictionary, Resources.TextTable.Gi());
-                    loaded.Certificate = GetBytes(dictionary, Resources.TextTable.GJ());
-                    loaded.Signature = GetBytes(dictionary, Resources.TextTable.Gj());
+                    loaded.DeviceId = GetString(dictionary, Resources.TextTable.Gh());
+                    loaded.DeviceKey = GetBytes(dictionary, Resources.TextTable.GI());
+                    loaded.ClientId = GetString(dictionary, Resources.TextTable.Gi());
+                    loaded.PublicKey = GetBytes(dictionary, Resources.TextTable.GJ());
+                    loaded.PrivateKey = GetBytes(dictionary, Resources.TextTable.Gj());
                     loaded.Timestamp = GetString(dictionary, Resources.TextTable.GK());
                     // Partial credentials are still kept; only the log line differs by
                     // HasCredentials.
@@ -122,11 +122,11 @@ namespace AppleTvRemote {
                 List<string> list = new List<string>();
                 list.Add(Resources.TextTable.GN());
                 list.Add(Resources.TextTable.Gn() + PairingStore.OrEmpty(m.Identifier));
-                list.Add(Resources.TextTable.GO() + PairingStore.OrEmpty(m.Endpoint));
-                list.Add(Resources.TextTable.Go() + ToBase64(m.KeyMaterial));
-                list.Add(Resources.TextTable.GP() + PairingStore.OrEmpty(m.DisplayName));
-                list.Add(Resources.TextTable.Gp() + ToBase64(m.Certificate));
-                list.Add(Resources.TextTable.GQ() + ToBase64(m.Signature));
+                list.Add(Resources.TextTable.GO() + PairingStore.OrEmpty(m.DeviceId));
+                list.Add(Resources.TextTable.Go() + ToBase64(m.DeviceKey));
+                list.Add(Resources.TextTable.GP() + PairingStore.OrEmpty(m.ClientId));
+                list.Add(Resources.TextTable.Gp() + ToBase64(m.PublicKey));
+                list.Add(Resources.TextTable.GQ() + ToBase64(m.PrivateKey));
                 list.Add(Resources.TextTable.Gq() + PairingStore.OrEmpty(m.Timestamp));
                 PairingStore.WriteAllLines(this.FilePath, list.ToArray());
                 // Assigned only after the write succeeds, so a failed save leaves the previous

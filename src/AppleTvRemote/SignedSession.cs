@@ -30,7 +30,7 @@ namespace AppleTvRemote
 
 		private byte[] devicePublicKey;
 
-		public string SessionId
+		public string ClientId
 		{
 			get { return name; }
 		}
@@ -67,7 +67,7 @@ namespace AppleTvRemote
 			}
 			identity = _identity;
 			// A new random identifier per instance; it is both the name sent in the initiation and
-			// the SessionId exposed to callers.
+			// the ClientId exposed to callers.
 			name = Guid.NewGuid().ToString(TextTable.gH()).ToUpperInvariant();
 			Ed25519KeyPairGenerator ed25519KeyPairGenerator = new Ed25519KeyPairGenerator();
 			ed25519KeyPairGenerator.Init(new Ed25519KeyGenerationParameters(new SecureRandom()));

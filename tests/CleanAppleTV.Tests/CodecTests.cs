@@ -153,13 +153,13 @@ namespace CleanAppleTV.Tests
             Ed25519PrivateKeyParameters own = new Ed25519PrivateKeyParameters(new Org.BouncyCastle.Security.SecureRandom());
             KeyExchangeSession verify = new KeyExchangeSession(new PairingCredentials
             {
-                Signature = own.GetEncoded(), KeyMaterial = own.GeneratePublicKey().GetEncoded(), DisplayName = "me", Endpoint = "tv"
+                PrivateKey = own.GetEncoded(), DeviceKey = own.GeneratePublicKey().GetEncoded(), ClientId = "me", DeviceId = "tv"
             });
             Assert.Equal(TextTable.gR() + "5", Assert.Throws<ApplicationException>(() => verify.ProcessResponse(Fields(6, new byte[] { 2 }, 7, new byte[] { 5 }))).Message);
             Assert.Equal(TextTable.gq(), Assert.Throws<ApplicationException>(() => verify.ProcessResponse(Fields(6, new byte[] { 1 }))).Message);
-            Assert.Equal(TextTable.Hc() + "3", Assert.Throws<ApplicationException>(() => verify.ToNonce(Fields(6, new byte[] { 4 }, 7, new byte[] { 3 }))).Message);
-            Assert.Equal(TextTable.HD(), Assert.Throws<ApplicationException>(() => verify.ToNonce(Fields(6, new byte[] { 3 }))).Message);
-            verify.ToNonce(Fields(6, new byte[] { 4 }));
+            Assert.Equal(TextTable.Hc() + "3", Assert.Throws<ApplicationException>(() => verify.CheckFinalReply(Fields(6, new byte[] { 4 }, 7, new byte[] { 3 }))).Message);
+            Assert.Equal(TextTable.HD(), Assert.Throws<ApplicationException>(() => verify.CheckFinalReply(Fields(6, new byte[] { 3 }))).Message);
+            verify.CheckFinalReply(Fields(6, new byte[] { 4 }));
 
             SignedSession setup = new SignedSession(RandomNumberGenerator.GetBytes(64));
             Assert.Equal(TextTable.gk(), Assert.Throws<ApplicationException>(() => setup.ProcessResponse(Fields(6, new byte[] { 5 }))).Message);

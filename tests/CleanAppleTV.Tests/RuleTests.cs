@@ -70,11 +70,11 @@ namespace CleanAppleTV.Tests
             string path = PairingStore.BuildStorePath("Living Room!!");
             Assert.EndsWith(TextTable.GG() + "Living_Room" + TextTable.Gg(), path);
             PairingStore store = new PairingStore(path);
-            store.Save(new PairingCredentials { DisplayName = "me", Endpoint = "tv", KeyMaterial = new byte[] { 1 }, Certificate = new byte[] { 2 }, Signature = new byte[] { 3 } });
+            store.Save(new PairingCredentials { ClientId = "me", DeviceId = "tv", DeviceKey = new byte[] { 1 }, PublicKey = new byte[] { 2 }, PrivateKey = new byte[] { 3 } });
             PairingStore loaded = new PairingStore(path);
             loaded.Load();
             Assert.True(loaded.HasCredentials);
-            Assert.Equal(new byte[] { 3 }, loaded.Credentials.Signature);
+            Assert.Equal(new byte[] { 3 }, loaded.Credentials.PrivateKey);
             Assert.False(string.IsNullOrEmpty(loaded.Credentials.Timestamp));
 
             FileStorage.a(path, TextTable.Gn() + "x\n" + TextTable.GO() + "tv\n" + TextTable.GP() + "me\n" + TextTable.Go() + "AQ==\n");
