@@ -810,7 +810,7 @@ namespace AppleTvRemote
                 int code = (int)command;
                 bool pressed = action == CleanAppleTV.HidAction.Press;
                 int sequence = NextSequence();
-                byte[] payload = PayloadCodec.EncodeFlaggedRequest(sequence, code, pressed);
+                byte[] payload = PayloadCodec.EncodeKeyRequest(sequence, code, pressed);
                 LogFormat(TextTable.EU(), action, command, code, sequence);
                 SendEncrypted(TextTable.Eu() + action.ToString() + TextTable.Bl() + command.ToString(), payload);
             }

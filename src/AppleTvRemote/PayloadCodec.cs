@@ -21,7 +21,7 @@ namespace AppleTvRemote
             return buffer.ToArray();
         }
 
-        public static byte[] EncodeFlaggedRequest(int identifier, int state, bool touched)
+        public static byte[] EncodeKeyRequest(int identifier, int keyCode, bool pressed)
         {
             var body = new System.Collections.Generic.Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.Hk());
@@ -29,8 +29,8 @@ namespace AppleTvRemote
             body.Add(TextTable.fO(), 2);
 
             var values = new System.Collections.Generic.Dictionary<string, object>();
-            values.Add(TextTable.HL(), touched ? 1 : 2);
-            values.Add(TextTable.Hk(), state);
+            values.Add(TextTable.HL(), pressed ? 1 : 2);
+            values.Add(TextTable.Hk(), keyCode);
             body.Add(TextTable.EJ(), values);
 
             System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
@@ -38,14 +38,14 @@ namespace AppleTvRemote
             return buffer.ToArray();
         }
 
-        public static byte[] EncodeSessionRequest(int identifier, ulong id, int method, int width, int height)
+        public static byte[] EncodeSessionRequest(int identifier, ulong timestamp, int method, int level, int phase)
         {
             var values = new System.Collections.Generic.Dictionary<string, object>();
-            values.Add(TextTable.Hl(), id);
+            values.Add(TextTable.Hl(), timestamp);
             values.Add(TextTable.HM(), 1);
             values.Add(TextTable.Hm(), method);
-            values.Add(TextTable.HN(), width);
-            values.Add(TextTable.Hn(), height);
+            values.Add(TextTable.HN(), level);
+            values.Add(TextTable.Hn(), phase);
 
             var body = new System.Collections.Generic.Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.HO());
@@ -58,40 +58,40 @@ namespace AppleTvRemote
             return buffer.ToArray();
         }
 
-        public static byte[] EncodeDataFrame(byte[] output)
+        public static byte[] EncodeDataFrame(byte[] tlv)
         {
             System.Collections.Generic.List<byte> data = new System.Collections.Generic.List<byte>();
             // 0xe2 is the header of a two-entry map, so exactly two key and value pairs must
             // follow.
             data.Add(0xe2);
             WriteString(data, TextTable.Ho());
-            WriteBytes(data, output);
+            WriteBytes(data, tlv);
             WriteString(data, TextTable.HP());
             // 0x0c is the small-integer encoding of 4 (0x08 + 4).
-            data.Add(0x0c); // 12
+            data.Add(0x0c);
             return BuildFrame(5, data.ToArray());
         }
 
-        public static byte[] EncodeAckFrame(byte[] output)
+        public static byte[] EncodeAckFrame(byte[] tlv)
         {
-            return BuildFrame(6, WrapPayload(output));
+            return BuildFrame(6, WrapPayload(tlv));
         }
 
-        private static byte[] WrapPayload(byte[] output)
+        private static byte[] WrapPayload(byte[] tlv)
         {
             // 0xe1 is the header of a one-entry map.
             System.Collections.Generic.List<byte> data = new System.Collections.Generic.List<byte> { 0xe1 };
             WriteString(data, TextTable.Ho());
-            WriteBytes(data, output);
+            WriteBytes(data, tlv);
             return data.ToArray();
         }
 
-        public static byte[] EncodeFinalFrame(byte[] output)
+        public static byte[] EncodeFinalFrame(byte[] tlv)
         {
             System.Collections.Generic.List<byte> data = new System.Collections.Generic.List<byte>();
             data.Add(0xe2);
             WriteString(data, TextTable.Ho());
-            WriteBytes(data, output);
+            WriteBytes(data, tlv);
             WriteString(data, TextTable.Hq());
             // 0x09 is the small-integer encoding of 1.
             data.Add(0x09);
@@ -114,11 +114,11 @@ namespace AppleTvRemote
             return packet;
         }
 
-        public static byte[] EncodeTimedRequest(int identifier, ulong id)
+        public static byte[] EncodeTimedRequest(int identifier, ulong token)
         {
             var values = new System.Collections.Generic.Dictionary<string, object>();
             values.Add(TextTable.Hr(), TextTable.HS());
-            values.Add(TextTable.Hs(), id);
+            values.Add(TextTable.Hs(), token);
 
             var body = new System.Collections.Generic.Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.HR());
@@ -187,18 +187,18 @@ namespace AppleTvRemote
         }
 
         /// <summary>
-        /// The status entry is added only when it is given, so the content map has one or two
+        /// The name entry is added only when it is given, so the content map has one or two
         /// entries.
         /// </summary>
-        public static byte[] EncodeNamedStringRequest(int identifier, string command, string status = null)
+        public static byte[] EncodeNamedStringRequest(int identifier, string link, string name = null)
         {
             var body = new System.Collections.Generic.Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.Hx());
             body.Add(TextTable.fN(), identifier);
             body.Add(TextTable.fO(), 2);
             var values = new System.Collections.Generic.Dictionary<string, object>();
-            values.Add(TextTable.Hy(), command ?? string.Empty);
-            if (status != null) values.Add(TextTable.HY(), status);
+            values.Add(TextTable.Hy(), link ?? string.Empty);
+            if (name != null) values.Add(TextTable.HY(), name);
             body.Add(TextTable.EJ(), values);
             System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
             WriteValue(buffer, body);
@@ -584,14 +584,14 @@ namespace AppleTvRemote
             throw new System.ApplicationException(TextTable.HX());
         }
 
-        public static byte[] EncodeStringRequest(int identifier, string name)
+        public static byte[] EncodeStringRequest(int identifier, string appId)
         {
             var body = new System.Collections.Generic.Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.Hx());
             body.Add(TextTable.fN(), identifier);
             body.Add(TextTable.fO(), 2);
             var values = new System.Collections.Generic.Dictionary<string, object>();
-            values.Add(TextTable.HY(), name ?? string.Empty);
+            values.Add(TextTable.HY(), appId ?? string.Empty);
             body.Add(TextTable.EJ(), values);
             System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
             WriteValue(buffer, body);

@@ -101,7 +101,7 @@ namespace CleanAppleTV
         {
             // Client library errors are routed to the processor log. This is a static hook, so the
             // last instance created sets it.
-            AppleTvRemote.Logging.rd = delegate(string error)
+            AppleTvRemote.Logging.Hook = delegate(string error)
             {
                 ErrorLog.Notice(TextTable.t() + error);
             };
