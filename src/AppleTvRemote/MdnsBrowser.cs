@@ -10,16 +10,12 @@ namespace AppleTvRemote {
     /// tears them down, and Dispose only calls Stop.
     /// </summary>
     internal sealed class MdnsBrowser : IDisposable {
-        // Nested Types
         private sealed class ServiceRecord {
-            // Fields
             public ushort Port;
 
             public string Target;
         }
 
-
-        // Fields
         private const string ServiceType = "_companion-link._tcp.local";
 
         /// <summary>
@@ -50,10 +46,8 @@ namespace AppleTvRemote {
 
         public Action<string> Logger;
 
-        // EventHandlers
         public event EventHandler<ServiceFoundEventArgs> ServiceFound;
 
-        // Methods
         public MdnsBrowser() {
             this.syncRoot = new object();
             this.lastName = string.Empty;

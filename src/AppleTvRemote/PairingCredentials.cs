@@ -3,7 +3,6 @@ namespace AppleTvRemote {
     /// Byte fields are stored base64-encoded by PairingStore; the string fields are written as-is.
     /// </summary>
     internal sealed class PairingCredentials {
-        // Fields
         public string Identifier;
 
         public string DeviceId;

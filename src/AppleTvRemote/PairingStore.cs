@@ -8,7 +8,6 @@ namespace AppleTvRemote {
     /// Keeps one set of credentials in a key=value text file at FilePath.
     /// </summary>
     internal sealed class PairingStore {
-        // Fields
         private const string DefaultDirectory = "\\user\\Data\\ThirdParty\\ValdeBex\\CleanAppleTV\\AppleTv";
 
         private string filePath;
@@ -17,7 +16,6 @@ namespace AppleTvRemote {
 
         public Action<string> Logger;
 
-        // Props
         public string FilePath { get { return this.filePath; } private set { this.filePath = value; } }
         public PairingCredentials Credentials { get { return this.credentials; } private set { this.credentials = value; } }
 
@@ -31,7 +29,6 @@ namespace AppleTvRemote {
             }
         }
 
-        // Methods
         public PairingStore(string filePath) {
             this.FilePath = filePath;
         }

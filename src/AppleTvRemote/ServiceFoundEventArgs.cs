@@ -6,8 +6,7 @@ namespace AppleTvRemote {
     /// Carries one discovered box; Attributes holds its TXT key/value pairs, and is an empty
     /// dictionary when no TXT record came.
     /// </summary>
-    internal sealed class ServiceFoundEventArgs : EventArgs { // base EventArgs
-        // Fields
+    internal sealed class ServiceFoundEventArgs : EventArgs {
         private string name;
 
         private string address;
@@ -16,7 +15,6 @@ namespace AppleTvRemote {
 
         private Dictionary<string, string> attributes;
 
-        // Props
         public string Name { get { return this.name; } set { this.name = value; } }
         public string Address { get { return this.address; } set { this.address = value; } }
         public ushort Port { get { return this.port; } set { this.port = value; } }

@@ -8,84 +8,84 @@ namespace AppleTvRemote
 	{
 		public static Dictionary<byte, byte[]> Parse(byte[] data)
 		{
-			Dictionary<byte, List<byte>> dictionary = new Dictionary<byte, List<byte>>();
+			Dictionary<byte, List<byte>> pieces = new Dictionary<byte, List<byte>>();
 			if (data == null)
 			{
 				return new Dictionary<byte, byte[]>();
 			}
-			int num = 0;
+			int offset = 0;
 			// A trailing single byte is ignored; a declared length past the end throws.
-			while (num + 2 <= data.Length)
+			while (offset + 2 <= data.Length)
 			{
-				byte b = data[num++];
-				int num2 = data[num++];
-				if (num + num2 > data.Length)
+				byte tag = data[offset++];
+				int length = data[offset++];
+				if (offset + length > data.Length)
 				{
 					throw new ApplicationException(TextTable.He());
 				}
 				// Repeated tags are joined in order, which reverses Serialize's splitting of long
 				// values.
-				if (!dictionary.TryGetValue(b, out var value))
+				if (!pieces.TryGetValue(tag, out var bytes))
 				{
-					value = new List<byte>();
-					dictionary[b] = value;
+					bytes = new List<byte>();
+					pieces[tag] = bytes;
 				}
-				for (int i = 0; i < num2; i++)
+				for (int i = 0; i < length; i++)
 				{
-					value.Add(data[num + i]);
+					bytes.Add(data[offset + i]);
 				}
-				num += num2;
+				offset += length;
 			}
-			Dictionary<byte, byte[]> dictionary2 = new Dictionary<byte, byte[]>();
-			foreach (KeyValuePair<byte, List<byte>> item in dictionary)
+			Dictionary<byte, byte[]> result = new Dictionary<byte, byte[]>();
+			foreach (KeyValuePair<byte, List<byte>> entry in pieces)
 			{
-				dictionary2[item.Key] = item.Value.ToArray();
+				result[entry.Key] = entry.Value.ToArray();
 			}
-			return dictionary2;
+			return result;
 		}
 
 		public static byte[] Serialize(params TlvEntry[] entries)
 		{
-			List<byte> list = new List<byte>();
+			List<byte> output = new List<byte>();
 			if (entries == null)
 			{
-				return list.ToArray();
+				return output.ToArray();
 			}
 			for (int i = 0; i < entries.Length; i++)
 			{
-				TlvEntry tlvEntry = entries[i];
-				if (tlvEntry == null)
+				TlvEntry entry = entries[i];
+				if (entry == null)
 				{
 					continue;
 				}
-				byte[] array = tlvEntry.Value ?? new byte[0];
-				int num = 0;
+				byte[] value = entry.Value ?? new byte[0];
+				int offset = 0;
 				// An empty value still emits tag and zero length so the tag is present on parse.
-				if (array.Length == 0)
+				if (value.Length == 0)
 				{
-					list.Add(tlvEntry.Tag);
-					list.Add(0);
+					output.Add(entry.Tag);
+					output.Add(0);
 					continue;
 				}
-				while (num < array.Length)
+				while (offset < value.Length)
 				{
-					int num2 = array.Length - num;
+					int length = value.Length - offset;
 					// Lengths are one byte, so values are split into 255-byte pieces under the
 					// same tag; 300 bytes become 255 plus 45.
-					if (num2 > 255)
+					if (length > 255)
 					{
-						num2 = 255;
+						length = 255;
 					}
-					list.Add(tlvEntry.Tag);
-					list.Add((byte)num2);
-					for (int j = 0; j < num2; j++)
+					output.Add(entry.Tag);
+					output.Add((byte)length);
+					for (int j = 0; j < length; j++)
 					{
-						list.Add(array[num + j]);
+						output.Add(value[offset + j]);
 					}
-					num += num2;
+					offset += length;
 				}
 			}
-			return list.ToArray();
+			return output.ToArray();
 		}
 	}
 }

@@ -9,10 +9,10 @@ namespace AppleTvRemote
 
 		public byte[] Value;
 
-		public TlvEntry(byte _type, byte[] _value)
+		public TlvEntry(byte tag, byte[] value)
 		{
-			Tag = _type;
-			Value = _value ?? new byte[0];
+			Tag = tag;
+			Value = value ?? new byte[0];
 		}
 	}
 }
