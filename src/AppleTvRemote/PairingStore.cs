@@ -104,8 +104,8 @@ namespace AppleTvRemote {
         /// Fills a missing Timestamp on the passed object itself, then overwrites the whole file.
         /// Unlike Load, errors are logged and rethrown.
         /// </summary>
-        public void Save(PairingCredentials m) {
-            if (m == null) {
+        public void Save(PairingCredentials credentials) {
+            if (credentials == null) {
                 throw new ArgumentNullException(Resources.TextTable.GM());
             }
             try {
@@ -113,22 +113,22 @@ namespace AppleTvRemote {
                 if (!Directory.Exists(text)) {
                     Directory.CreateDirectory(text);
                 }
-                if (string.IsNullOrEmpty(m.Timestamp)) {
-                    m.Timestamp = DateTime.UtcNow.ToString(Resources.TextTable.Gm());
+                if (string.IsNullOrEmpty(credentials.Timestamp)) {
+                    credentials.Timestamp = DateTime.UtcNow.ToString(Resources.TextTable.Gm());
                 }
                 List<string> list = new List<string>();
                 list.Add(Resources.TextTable.GN());
-                list.Add(Resources.TextTable.Gn() + PairingStore.OrEmpty(m.Identifier));
-                list.Add(Resources.TextTable.GO() + PairingStore.OrEmpty(m.DeviceId));
-                list.Add(Resources.TextTable.Go() + ToBase64(m.DeviceKey));
-                list.Add(Resources.TextTable.GP() + PairingStore.OrEmpty(m.ClientId));
-                list.Add(Resources.TextTable.Gp() + ToBase64(m.PublicKey));
-                list.Add(Resources.TextTable.GQ() + ToBase64(m.PrivateKey));
-                list.Add(Resources.TextTable.Gq() + PairingStore.OrEmpty(m.Timestamp));
+                list.Add(Resources.TextTable.Gn() + PairingStore.OrEmpty(credentials.Identifier));
+                list.Add(Resources.TextTable.GO() + PairingStore.OrEmpty(credentials.DeviceId));
+                list.Add(Resources.TextTable.Go() + ToBase64(credentials.DeviceKey));
+                list.Add(Resources.TextTable.GP() + PairingStore.OrEmpty(credentials.ClientId));
+                list.Add(Resources.TextTable.Gp() + ToBase64(credentials.PublicKey));
+                list.Add(Resources.TextTable.GQ() + ToBase64(credentials.PrivateKey));
+                list.Add(Resources.TextTable.Gq() + PairingStore.OrEmpty(credentials.Timestamp));
                 PairingStore.WriteAllLines(this.FilePath, list.ToArray());
                 // Assigned only after the write succeeds, so a failed save leaves the previous
                 // credentials in memory.
-                this.Credentials = m;
+                this.Credentials = credentials;
                 this.Log(Resources.TextTable.GR(), new object[]
                 {
                     this.FilePath
@@ -172,10 +172,10 @@ namespace AppleTvRemote {
         /// Every non-ASCII-alphanumeric character becomes '_', collapsed by repeated replacement
         /// and trimmed at both ends; an all-symbol name gives the default.
         /// </summary>
-        private static string Sanitize(string m) {
+        private static string Sanitize(string name) {
             StringBuilder stringBuilder = new StringBuilder();
-            for (int i = 0; i < m.Length; i++) {
-                char c = m[i];
+            for (int i = 0; i < name.Length; i++) {
+                char c = name[i];
                 if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9')) {
                     stringBuilder.Append(c);
                 }
@@ -196,39 +196,39 @@ namespace AppleTvRemote {
             return str;
         }
 
-        private static string GetDirectory(string m) {
-            if (string.IsNullOrEmpty(m)) {
+        private static string GetDirectory(string path) {
+            if (string.IsNullOrEmpty(path)) {
                 return Resources.TextTable.Gu();
             }
-            int num = m.LastIndexOf('\\');
+            int num = path.LastIndexOf('\\');
             // A path without a separator, or with one only at index 0, falls back to a fixed
             // directory.
             if (num <= 0) {
                 return Resources.TextTable.Gu();
             }
-            return m.Substring(0, num);
+            return path.Substring(0, num);
         }
 
-        private static string GetString(Dictionary<string, string> m, string n) {
+        private static string GetString(Dictionary<string, string> fields, string key) {
             string result;
-            if (m.TryGetValue(n, out result)) {
+            if (fields.TryGetValue(key, out result)) {
                 return result;
             }
             return string.Empty;
         }
 
-        private static byte[] GetBytes(Dictionary<string, string> m, string n) {
+        private static byte[] GetBytes(Dictionary<string, string> fields, string key) {
             string value;
-            if (!m.TryGetValue(n, out value) || string.IsNullOrEmpty(value)) {
+            if (!fields.TryGetValue(key, out value) || string.IsNullOrEmpty(value)) {
                 return new byte[0];
             }
             // Malformed base64 throws here, which Load catches and treats as no credentials.
             return Convert.FromBase64String(value);
         }
 
-        private static string ToBase64(byte[] m) {
-            if (m != null && m.Length != 0) {
-                return Convert.ToBase64String(m);
+        private static string ToBase64(byte[] bytes) {
+            if (bytes != null && bytes.Length != 0) {
+                return Convert.ToBase64String(bytes);
             }
             return string.Empty;
         }
@@ -237,9 +237,9 @@ namespace AppleTvRemote {
             return m ?? string.Empty;
         }
 
-        private static string[] ReadAllLines(string m) {
+        private static string[] ReadAllLines(string path) {
             List<string> list = new List<string>();
-            using (StreamReader streamReader = new StreamReader(m, Encoding.UTF8)) {
+            using (StreamReader streamReader = new StreamReader(path, Encoding.UTF8)) {
                 string text;
                 while ((text = streamReader.ReadLine()) != null) {
                     list.Add(text);
@@ -248,12 +248,12 @@ namespace AppleTvRemote {
             return list.ToArray();
         }
 
-        private static void WriteAllLines(string m, string[] n) {
+        private static void WriteAllLines(string path, string[] lines) {
             // false truncates any existing file rather than appending.
-            using (StreamWriter streamWriter = new StreamWriter(m, false, Encoding.UTF8)) {
-                if (n != null) {
-                    for (int i = 0; i < n.Length; i++) {
-                        streamWriter.WriteLine(n[i]);
+            using (StreamWriter streamWriter = new StreamWriter(path, false, Encoding.UTF8)) {
+                if (lines != null) {
+                    for (int i = 0; i < lines.Length; i++) {
+                        streamWriter.WriteLine(lines[i]);
                     }
                 }
             }
