@@ -20,9 +20,9 @@ namespace AppleTvRemote
 			{
 				throw new ArgumentOutOfRangeException(TextTable.HE());
 			}
-			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(salt ?? string.Empty);
-			byte[] bytes2 = System.Text.Encoding.UTF8.GetBytes(info ?? string.Empty);
-			return Expand(Extract(bytes, sharedInput), bytes2, length);
+			byte[] saltBytes = System.Text.Encoding.UTF8.GetBytes(salt ?? string.Empty);
+			byte[] infoBytes = System.Text.Encoding.UTF8.GetBytes(info ?? string.Empty);
+			return Expand(Extract(saltBytes, sharedInput), infoBytes, length);
 		}
 
 		public static byte[] DeriveKeyBytes(byte[] sharedInput, byte[] salt, byte[] info, int length)
@@ -45,44 +45,44 @@ namespace AppleTvRemote
 			{
 				key = new byte[64];
 			}
-			using (HMACSHA512 hMACSHA = new HMACSHA512(key))
+			using (HMACSHA512 hmac = new HMACSHA512(key))
 			{
-				return hMACSHA.ComputeHash(message);
+				return hmac.ComputeHash(message);
 			}
 		}
 
 		private static byte[] Expand(byte[] pseudoRandomKey, byte[] info, int length)
 		{
-			List<byte> list = new List<byte>();
-			byte[] array = new byte[0];
-			byte b = 1;
-			// Each round yields 64 bytes; 32 bytes take one round. Counter b is a byte, so past
+			List<byte> output = new List<byte>();
+			byte[] block = new byte[0];
+			byte counter = 1;
+			// Each round yields 64 bytes; 32 bytes take one round. The counter is a byte, so past
 			// 255 rounds it wraps and repeats blocks.
-			while (list.Count < length)
+			while (output.Count < length)
 			{
-				List<byte> list2 = new List<byte>();
-				if (array.Length != 0)
+				List<byte> input = new List<byte>();
+				if (block.Length != 0)
 				{
-					list2.AddRange(array);
+					input.AddRange(block);
 				}
 				if (info != null && info.Length != 0)
 				{
-					list2.AddRange(info);
+					input.AddRange(info);
 				}
-				list2.Add(b);
-				using (HMACSHA512 hMACSHA = new HMACSHA512(pseudoRandomKey))
+				input.Add(counter);
+				using (HMACSHA512 hmac = new HMACSHA512(pseudoRandomKey))
 				{
-					array = hMACSHA.ComputeHash(list2.ToArray());
+					block = hmac.ComputeHash(input.ToArray());
 				}
-				list.AddRange(array);
-				b++;
+				output.AddRange(block);
+				counter++;
 			}
-			byte[] array2 = new byte[length];
+			byte[] result = new byte[length];
 			for (int i = 0; i < length; i++)
 			{
-				array2[i] = list[i];
+				result[i] = output[i];
 			}
-			return array2;
+			return result;
 		}
 	}
 }

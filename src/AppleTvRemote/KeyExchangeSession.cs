@@ -51,117 +51,116 @@ namespace AppleTvRemote
 			}
 		}
 
-		public KeyExchangeSession(PairingCredentials _identity)
+		public KeyExchangeSession(PairingCredentials credentials)
 		{
-			if (_identity == null)
+			if (credentials == null)
 			{
 				throw new ArgumentNullException(TextTable.GM());
 			}
 			// PrivateKey is our Ed25519 private key and DeviceKey the device's public key, so both
 			// must be present before a session starts.
-			if (_identity.PrivateKey == null || _identity.PrivateKey.Length == 0)
+			if (credentials.PrivateKey == null || credentials.PrivateKey.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gP());
 			}
-			if (_identity.DeviceKey == null || _identity.DeviceKey.Length == 0)
+			if (credentials.DeviceKey == null || credentials.DeviceKey.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gp());
 			}
-			identity = _identity;
+			identity = credentials;
 			SecureRandom random = new SecureRandom();
 			// A new ephemeral key per instance; reusing an instance for a second hello would reuse
 			// this key.
 			ephemeralPrivateKey = new X25519PrivateKeyParameters(random);
-			X25519PublicKeyParameters x25519PublicKeyParameters = ephemeralPrivateKey.GeneratePublicKey();
-			ephemeralPublicKey = x25519PublicKeyParameters.GetEncoded();
+			ephemeralPublicKey = ephemeralPrivateKey.GeneratePublicKey().GetEncoded();
 		}
 
 		public byte[] BuildHello()
 		{
 			// State 1 opens the exchange; the device answers with state 2.
-			return TlvCodec.Serialize(new TlvEntry[2]
+			return TlvCodec.Serialize(new TlvEntry[]
 			{
-				new TlvEntry((byte)6, new byte[1] { 1 }),
-				new TlvEntry((byte)3, ephemeralPublicKey)
+				new TlvEntry(6, new byte[] { 1 }),
+				new TlvEntry(3, ephemeralPublicKey)
 			});
 		}
 
-		public byte[] ProcessResponse(Dictionary<byte, byte[]> chunk)
+		public byte[] ProcessResponse(Dictionary<byte, byte[]> fields)
 		{
-			if (chunk == null)
+			if (fields == null)
 			{
 				throw new ApplicationException(TextTable.gQ());
 			}
-			byte[] value;
-			if (!chunk.TryGetValue((byte)6, out value) || value == null || value.Length == 0 || value[0] != 2)
+			byte[] state;
+			if (!fields.TryGetValue(6, out state) || state == null || state.Length == 0 || state[0] != 2)
 			{
 				throw new ApplicationException(TextTable.gq());
 			}
-			byte[] value2;
+			byte[] error;
 			// Tag 7 carries a device error code; only its first byte is reported.
-			if (chunk.TryGetValue((byte)7, out value2) && value2 != null && value2.Length != 0)
+			if (fields.TryGetValue(7, out error) && error != null && error.Length != 0)
 			{
-				throw new ApplicationException(TextTable.gR() + value2[0].ToString());
+				throw new ApplicationException(TextTable.gR() + error[0].ToString());
 			}
 			// TryGetValue writes devicePublicKey directly, so a failed lookup still overwrites the
 			// field before the throw.
-			if (!chunk.TryGetValue((byte)3, out devicePublicKey) || devicePublicKey == null || devicePublicKey.Length == 0)
+			if (!fields.TryGetValue(3, out devicePublicKey) || devicePublicKey == null || devicePublicKey.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gr());
 			}
-			byte[] value3;
-			if (!chunk.TryGetValue((byte)5, out value3) || value3 == null || value3.Length == 0)
+			byte[] encryptedData;
+			if (!fields.TryGetValue(5, out encryptedData) || encryptedData == null || encryptedData.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gS());
 			}
-			X25519PublicKeyParameters publicKey = new X25519PublicKeyParameters(devicePublicKey, 0);
+			X25519PublicKeyParameters devicePublicKeyParameters = new X25519PublicKeyParameters(devicePublicKey, 0);
 			sharedSecret = new byte[32];
 			// The shared secret must exist before anything is decrypted, since the session key is
 			// derived from it.
-			ephemeralPrivateKey.GenerateSecret(publicKey, sharedSecret, 0);
+			ephemeralPrivateKey.GenerateSecret(devicePublicKeyParameters, sharedSecret, 0);
 			sessionKey = KeyDerivation.DeriveKey(sharedSecret, TextTable.gs(), TextTable.gT(), 32);
-			Dictionary<byte, byte[]> dictionary = TlvCodec.Parse(Decrypt(sessionKey, BuildNonce(TextTable.gt()), value3));
-			byte[] value4;
-			if (!dictionary.TryGetValue((byte)1, out value4) || value4 == null || value4.Length == 0)
+			Dictionary<byte, byte[]> decryptedFields = TlvCodec.Parse(Decrypt(sessionKey, BuildNonce(TextTable.gt()), encryptedData));
+			byte[] deviceIdentifier;
+			if (!decryptedFields.TryGetValue(1, out deviceIdentifier) || deviceIdentifier == null || deviceIdentifier.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gU());
 			}
-			byte[] value5;
-			if (!dictionary.TryGetValue((byte)10, out value5) || value5 == null || value5.Length == 0)
+			byte[] deviceSignature;
+			if (!decryptedFields.TryGetValue(10, out deviceSignature) || deviceSignature == null || deviceSignature.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gu());
 			}
 			string successfulMode;
 			// The device's signature is accepted in any of several byte orders; the first order
 			// that verifies wins.
-			if (!VerifyDeviceSignature(value4, value5, out successfulMode))
+			if (!VerifyDeviceSignature(deviceIdentifier, deviceSignature, out successfulMode))
 			{
 				// The failure message reports key and signature lengths, never key bytes.
-				throw new ApplicationException(TextTable.gV() + System.Text.Encoding.UTF8.GetString(value4) + TextTable.gv() + identity.DeviceId + TextTable.gW() + ((devicePublicKey != null) ? devicePublicKey.Length : 0) + TextTable.gw() + ((ephemeralPublicKey != null) ? ephemeralPublicKey.Length : 0) + TextTable.gX() + ((value5 != null) ? value5.Length : 0));
+				throw new ApplicationException(TextTable.gV() + System.Text.Encoding.UTF8.GetString(deviceIdentifier) + TextTable.gv() + identity.DeviceId + TextTable.gW() + ((devicePublicKey != null) ? devicePublicKey.Length : 0) + TextTable.gw() + ((ephemeralPublicKey != null) ? ephemeralPublicKey.Length : 0) + TextTable.gX() + ((deviceSignature != null) ? deviceSignature.Length : 0));
 			}
-			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(identity.ClientId);
+			byte[] clientId = System.Text.Encoding.UTF8.GetBytes(identity.ClientId);
 			// Our signature covers our public key, our client id and the device key, in that
 			// order.
-			byte[] msg = Concat(new byte[3][]
+			byte[] msg = Concat(new byte[][]
 			{
 				ephemeralPublicKey,
-				bytes,
+				clientId,
 				devicePublicKey
 			});
-			byte[] array = Sign(msg);
-			byte[] m = TlvCodec.Serialize(new TlvEntry[2]
+			byte[] signature = Sign(msg);
+			byte[] proof = TlvCodec.Serialize(new TlvEntry[]
 			{
-				new TlvEntry((byte)1, bytes),
-				new TlvEntry((byte)10, array)
+				new TlvEntry(1, clientId),
+				new TlvEntry(10, signature)
 			});
 			// Same session key as the decryption above but a different nonce string, so the two
 			// directions never share a keystream.
-			byte[] data = Encrypt(sessionKey, BuildNonce(TextTable.gx()), m);
+			byte[] encryptedProof = Encrypt(sessionKey, BuildNonce(TextTable.gx()), proof);
 			// State 3 carries our proof; CheckFinalReply then expects state 4.
-			return TlvCodec.Serialize(new TlvEntry[2]
+			return TlvCodec.Serialize(new TlvEntry[]
 			{
-				new TlvEntry((byte)6, new byte[1] { 3 }),
-				new TlvEntry((byte)5, data)
+				new TlvEntry(6, new byte[] { 3 }),
+				new TlvEntry(5, encryptedProof)
 			});
 		}
 
@@ -170,8 +169,8 @@ namespace AppleTvRemote
 			successfulMode = string.Empty;
 			// A null device id becomes empty bytes, so the last two orders then reduce to just the
 			// two keys.
-			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(identity.DeviceId ?? string.Empty);
-			if (TryMode(TextTable.gY(), Concat(new byte[3][]
+			byte[] deviceId = System.Text.Encoding.UTF8.GetBytes(identity.DeviceId ?? string.Empty);
+			if (TryMode(TextTable.gY(), Concat(new byte[][]
 			{
 				devicePublicKey,
 				deviceIdentifier,
@@ -180,7 +179,7 @@ namespace AppleTvRemote
 			{
 				return true;
 			}
-			if (TryMode(TextTable.gy(), Concat(new byte[3][]
+			if (TryMode(TextTable.gy(), Concat(new byte[][]
 			{
 				devicePublicKey,
 				ephemeralPublicKey,
@@ -189,7 +188,7 @@ namespace AppleTvRemote
 			{
 				return true;
 			}
-			if (TryMode(TextTable.gZ(), Concat(new byte[3][]
+			if (TryMode(TextTable.gZ(), Concat(new byte[][]
 			{
 				deviceIdentifier,
 				devicePublicKey,
@@ -198,7 +197,7 @@ namespace AppleTvRemote
 			{
 				return true;
 			}
-			if (TryMode(TextTable.gz(), Concat(new byte[3][]
+			if (TryMode(TextTable.gz(), Concat(new byte[][]
 			{
 				deviceIdentifier,
 				ephemeralPublicKey,
@@ -207,7 +206,7 @@ namespace AppleTvRemote
 			{
 				return true;
 			}
-			if (TryMode(TextTable.HA(), Concat(new byte[3][]
+			if (TryMode(TextTable.HA(), Concat(new byte[][]
 			{
 				ephemeralPublicKey,
 				devicePublicKey,
@@ -216,7 +215,7 @@ namespace AppleTvRemote
 			{
 				return true;
 			}
-			if (TryMode(TextTable.Ha(), Concat(new byte[3][]
+			if (TryMode(TextTable.Ha(), Concat(new byte[][]
 			{
 				ephemeralPublicKey,
 				deviceIdentifier,
@@ -225,19 +224,19 @@ namespace AppleTvRemote
 			{
 				return true;
 			}
-			if (TryMode(TextTable.HB(), Concat(new byte[3][]
+			if (TryMode(TextTable.HB(), Concat(new byte[][]
 			{
 				devicePublicKey,
-				bytes,
+				deviceId,
 				ephemeralPublicKey
 			}), deviceSignature, out successfulMode))
 			{
 				return true;
 			}
-			if (TryMode(TextTable.Hb(), Concat(new byte[3][]
+			if (TryMode(TextTable.Hb(), Concat(new byte[][]
 			{
 				ephemeralPublicKey,
-				bytes,
+				deviceId,
 				devicePublicKey
 			}), deviceSignature, out successfulMode))
 			{
@@ -261,19 +260,19 @@ namespace AppleTvRemote
 		/// Checks the final reply: an error tag wins over the state check, and anything but state 4
 		/// fails.
 		/// </summary>
-		public void CheckFinalReply(Dictionary<byte, byte[]> chunk)
+		public void CheckFinalReply(Dictionary<byte, byte[]> fields)
 		{
-			if (chunk == null)
+			if (fields == null)
 			{
 				throw new ApplicationException(TextTable.HC());
 			}
-			byte[] value;
-			if (chunk.TryGetValue((byte)7, out value) && value != null && value.Length != 0)
+			byte[] error;
+			if (fields.TryGetValue(7, out error) && error != null && error.Length != 0)
 			{
-				throw new ApplicationException(TextTable.Hc() + value[0].ToString());
+				throw new ApplicationException(TextTable.Hc() + error[0].ToString());
 			}
-			byte[] value2;
-			if (!chunk.TryGetValue((byte)6, out value2) || value2 == null || value2.Length == 0 || value2[0] != 4)
+			byte[] state;
+			if (!fields.TryGetValue(6, out state) || state == null || state.Length == 0 || state[0] != 4)
 			{
 				throw new ApplicationException(TextTable.HD());
 			}
@@ -284,19 +283,19 @@ namespace AppleTvRemote
 			// The device signature must verify under the stored DeviceKey, not the key sent in
 			// this exchange.
 			Ed25519PublicKeyParameters key = new Ed25519PublicKeyParameters(identity.DeviceKey, 0);
-			Ed25519Signer ed25519Signer = new Ed25519Signer();
-			ed25519Signer.Init(false, key);
-			ed25519Signer.BlockUpdate(msg, 0, msg.Length);
-			return ed25519Signer.VerifySignature(signature);
+			Ed25519Signer signer = new Ed25519Signer();
+			signer.Init(false, key);
+			signer.BlockUpdate(msg, 0, msg.Length);
+			return signer.VerifySignature(signature);
 		}
 
 		private byte[] Sign(byte[] msg)
 		{
 			Ed25519PrivateKeyParameters key = new Ed25519PrivateKeyParameters(identity.PrivateKey, 0);
-			Ed25519Signer ed25519Signer = new Ed25519Signer();
-			ed25519Signer.Init(true, key);
-			ed25519Signer.BlockUpdate(msg, 0, msg.Length);
-			return ed25519Signer.GenerateSignature();
+			Ed25519Signer signer = new Ed25519Signer();
+			signer.Init(true, key);
+			signer.BlockUpdate(msg, 0, msg.Length);
+			return signer.GenerateSignature();
 		}
 
 		private static byte[] Encrypt(byte[] key, byte[] nonce, byte[] plaintext)
@@ -306,12 +305,12 @@ namespace AppleTvRemote
 				plaintext = new byte[0];
 			}
 			byte[] aeadKey = DerivePolyKey(key, nonce);
-			byte[] array = ChaChaCrypt(key, nonce, plaintext);
-			byte[] array2 = ComputeTag(aeadKey, new byte[0], array);
-			byte[] array3 = new byte[array.Length + array2.Length];
-			Array.Copy(array, 0, array3, 0, array.Length);
-			Array.Copy(array2, 0, array3, array.Length, array2.Length);
-			return array3;
+			byte[] ciphertext = ChaChaCrypt(key, nonce, plaintext);
+			byte[] tag = ComputeTag(aeadKey, new byte[0], ciphertext);
+			byte[] output = new byte[ciphertext.Length + tag.Length];
+			Array.Copy(ciphertext, 0, output, 0, ciphertext.Length);
+			Array.Copy(tag, 0, output, ciphertext.Length, tag.Length);
+			return output;
 		}
 
 		private static byte[] Decrypt(byte[] key, byte[] nonce, byte[] ciphertextAndTag)
@@ -320,44 +319,44 @@ namespace AppleTvRemote
 			{
 				throw new ApplicationException(TextTable.gf());
 			}
-			int num = ciphertextAndTag.Length - 16;
-			byte[] array = new byte[num];
-			byte[] array2 = new byte[16];
-			Array.Copy(ciphertextAndTag, 0, array, 0, num);
-			Array.Copy(ciphertextAndTag, num, array2, 0, 16);
-			byte[] expected = ComputeTag(DerivePolyKey(key, nonce), new byte[0], array);
-			if (!ConstantTimeEquals(array2, expected))
+			int ciphertextLength = ciphertextAndTag.Length - 16;
+			byte[] ciphertext = new byte[ciphertextLength];
+			byte[] tag = new byte[16];
+			Array.Copy(ciphertextAndTag, 0, ciphertext, 0, ciphertextLength);
+			Array.Copy(ciphertextAndTag, ciphertextLength, tag, 0, 16);
+			byte[] expected = ComputeTag(DerivePolyKey(key, nonce), new byte[0], ciphertext);
+			if (!ConstantTimeEquals(tag, expected))
 			{
 				throw new ApplicationException(TextTable.gG());
 			}
-			return ChaChaCrypt(key, nonce, array);
+			return ChaChaCrypt(key, nonce, ciphertext);
 		}
 
 		private static byte[] DerivePolyKey(byte[] key, byte[] nonce)
 		{
-			ChaCha7539Engine chaCha7539Engine = new ChaCha7539Engine();
-			chaCha7539Engine.Init(true, new ParametersWithIV(new KeyParameter(key), nonce));
-			byte[] in0 = new byte[64];
-			byte[] array = new byte[64];
-			chaCha7539Engine.ProcessBytes(in0, 0, in0.Length, array, 0);
-			byte[] array2 = new byte[32];
-			Array.Copy(array, 0, array2, 0, 32);
-			return array2;
+			ChaCha7539Engine engine = new ChaCha7539Engine();
+			engine.Init(true, new ParametersWithIV(new KeyParameter(key), nonce));
+			byte[] zeros = new byte[64];
+			byte[] keystream = new byte[64];
+			engine.ProcessBytes(zeros, 0, zeros.Length, keystream, 0);
+			byte[] polyKey = new byte[32];
+			Array.Copy(keystream, 0, polyKey, 0, 32);
+			return polyKey;
 		}
 
 		private static byte[] ChaChaCrypt(byte[] key, byte[] nonce, byte[] data)
 		{
-			ChaCha7539Engine chaCha7539Engine = new ChaCha7539Engine();
-			chaCha7539Engine.Init(true, new ParametersWithIV(new KeyParameter(key), nonce));
-			byte[] in0 = new byte[64];
+			ChaCha7539Engine engine = new ChaCha7539Engine();
+			engine.Init(true, new ParametersWithIV(new KeyParameter(key), nonce));
+			byte[] zeros = new byte[64];
 			byte[] buffer = new byte[64];
-			chaCha7539Engine.ProcessBytes(in0, 0, in0.Length, buffer, 0);
-			byte[] array = new byte[data.Length];
+			engine.ProcessBytes(zeros, 0, zeros.Length, buffer, 0);
+			byte[] output = new byte[data.Length];
 			if (data.Length != 0)
 			{
-				chaCha7539Engine.ProcessBytes(data, 0, data.Length, array, 0);
+				engine.ProcessBytes(data, 0, data.Length, output, 0);
 			}
-			return array;
+			return output;
 		}
 
 		private static byte[] ComputeTag(byte[] key, byte[] aad, byte[] ciphertext)
@@ -370,17 +369,17 @@ namespace AppleTvRemote
 			{
 				ciphertext = new byte[0];
 			}
-			Poly1305 poly1305 = new Poly1305();
-			poly1305.Init(new KeyParameter(key));
-			UpdatePadded(poly1305, aad);
-			UpdatePadded(poly1305, ciphertext);
-			byte[] array = new byte[16];
-			WriteUInt64(array, 0, (ulong)aad.Length);
-			WriteUInt64(array, 8, (ulong)ciphertext.Length);
-			poly1305.BlockUpdate(array, 0, array.Length);
-			byte[] array2 = new byte[16];
-			poly1305.DoFinal(array2, 0);
-			return array2;
+			Poly1305 mac = new Poly1305();
+			mac.Init(new KeyParameter(key));
+			UpdatePadded(mac, aad);
+			UpdatePadded(mac, ciphertext);
+			byte[] lengths = new byte[16];
+			WriteUInt64(lengths, 0, (ulong)aad.Length);
+			WriteUInt64(lengths, 8, (ulong)ciphertext.Length);
+			mac.BlockUpdate(lengths, 0, lengths.Length);
+			byte[] tag = new byte[16];
+			mac.DoFinal(tag, 0);
+			return tag;
 		}
 
 		private static void UpdatePadded(Poly1305 mac, byte[] data)
@@ -388,11 +387,11 @@ namespace AppleTvRemote
 			if (data != null && data.Length != 0)
 			{
 				mac.BlockUpdate(data, 0, data.Length);
-				int num = data.Length % 16;
-				if (num != 0)
+				int remainder = data.Length % 16;
+				if (remainder != 0)
 				{
-					byte[] array = new byte[16 - num];
-					mac.BlockUpdate(array, 0, array.Length);
+					byte[] padding = new byte[16 - remainder];
+					mac.BlockUpdate(padding, 0, padding.Length);
 				}
 			}
 		}
@@ -415,48 +414,48 @@ namespace AppleTvRemote
 			{
 				return false;
 			}
-			int num = 0;
+			int difference = 0;
 			for (int i = 0; i < expected.Length; i++)
 			{
-				num |= (expected[i] ^ actual[i]);
+				difference |= (expected[i] ^ actual[i]);
 			}
-			return num == 0;
+			return difference == 0;
 		}
 
 		private static byte[] BuildNonce(string asciiValue)
 		{
-			byte[] array = new byte[12];
+			byte[] nonce = new byte[12];
 			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(asciiValue);
-			int num = array.Length - bytes.Length;
-			if (num < 0)
+			int offset = nonce.Length - bytes.Length;
+			if (offset < 0)
 			{
-				num = 0;
+				offset = 0;
 			}
-			Array.Copy(bytes, 0, array, num, Math.Min(bytes.Length, array.Length));
-			return array;
+			Array.Copy(bytes, 0, nonce, offset, Math.Min(bytes.Length, nonce.Length));
+			return nonce;
 		}
 
 		private static byte[] Concat(params byte[][] arrays)
 		{
-			int num = 0;
+			int total = 0;
 			for (int i = 0; i < arrays.Length; i++)
 			{
 				if (arrays[i] != null)
 				{
-					num += arrays[i].Length;
+					total += arrays[i].Length;
 				}
 			}
-			byte[] array = new byte[num];
-			int num2 = 0;
+			byte[] output = new byte[total];
+			int offset = 0;
 			for (int j = 0; j < arrays.Length; j++)
 			{
 				if (arrays[j] != null)
 				{
-					Array.Copy(arrays[j], 0, array, num2, arrays[j].Length);
-					num2 += arrays[j].Length;
+					Array.Copy(arrays[j], 0, output, offset, arrays[j].Length);
+					offset += arrays[j].Length;
 				}
 			}
-			return array;
+			return output;
 		}
 	}
 }

@@ -57,132 +57,130 @@ namespace AppleTvRemote
 			private set { devicePublicKey = value; }
 		}
 
-		public SignedSession(byte[] _identity)
+		public SignedSession(byte[] sessionKey)
 		{
 			// Every key this class derives comes from identity, so an empty value is rejected here
 			// rather than yielding keys from empty input.
-			if (_identity == null || _identity.Length == 0)
+			if (sessionKey == null || sessionKey.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gg());
 			}
-			identity = _identity;
+			identity = sessionKey;
 			// A new random identifier per instance; it is both the name sent in the initiation and
 			// the ClientId exposed to callers.
 			name = Guid.NewGuid().ToString(TextTable.gH()).ToUpperInvariant();
-			Ed25519KeyPairGenerator ed25519KeyPairGenerator = new Ed25519KeyPairGenerator();
-			ed25519KeyPairGenerator.Init(new Ed25519KeyGenerationParameters(new SecureRandom()));
-			AsymmetricCipherKeyPair asymmetricCipherKeyPair = ed25519KeyPairGenerator.GenerateKeyPair();
-			Ed25519PrivateKeyParameters ed25519PrivateKeyParameters = (Ed25519PrivateKeyParameters)asymmetricCipherKeyPair.Private;
-			Ed25519PublicKeyParameters ed25519PublicKeyParameters = (Ed25519PublicKeyParameters)asymmetricCipherKeyPair.Public;
+			Ed25519KeyPairGenerator generator = new Ed25519KeyPairGenerator();
+			generator.Init(new Ed25519KeyGenerationParameters(new SecureRandom()));
+			AsymmetricCipherKeyPair keyPair = generator.GenerateKeyPair();
 			// Encoded Ed25519 keys are 32 bytes each; Sign and Verify read them back from offset
 			// 0.
-			privateKey = ed25519PrivateKeyParameters.GetEncoded();
-			publicKey = ed25519PublicKeyParameters.GetEncoded();
+			privateKey = ((Ed25519PrivateKeyParameters)keyPair.Private).GetEncoded();
+			publicKey = ((Ed25519PublicKeyParameters)keyPair.Public).GetEncoded();
 		}
 
 		public byte[] BuildInitiation()
 		{
 			// This derived value is only mixed into the signed bytes and never sent, so the peer
 			// can verify the signature only if it derives the same value from the same identity.
-			byte[] key = KeyDerivation.DeriveKey(identity, TextTable.gh(), TextTable.gI(), 32);
-			byte[] array = System.Text.Encoding.UTF8.GetBytes(name);
+			byte[] derived = KeyDerivation.DeriveKey(identity, TextTable.gh(), TextTable.gI(), 32);
+			byte[] clientId = System.Text.Encoding.UTF8.GetBytes(name);
 			// Signed order is derived value, name, public key; the peer must concatenate in
 			// exactly this order.
-			byte[] message = Sign(Concat(new byte[3][]
+			byte[] signature = Sign(Concat(new byte[][]
 			{
-				key,
-				array,
+				derived,
+				clientId,
 				publicKey
 			}), privateKey);
-			byte[] m = TlvCodec.Serialize(new TlvEntry[3]
+			byte[] inner = TlvCodec.Serialize(new TlvEntry[]
 			{
-				new TlvEntry((byte)1, array),
-				new TlvEntry((byte)3, publicKey),
-				new TlvEntry((byte)10, message)
+				new TlvEntry(1, clientId),
+				new TlvEntry(3, publicKey),
+				new TlvEntry(10, signature)
 			});
 			// Encryption key and nonce string here must match what the peer uses to decrypt;
 			// ProcessResponse reuses the same key with a different nonce string.
-			byte[] data = Encrypt(KeyDerivation.DeriveKey(identity, TextTable.gi(), TextTable.gJ(), 32), BuildNonce(TextTable.gj()), m);
+			byte[] encrypted = Encrypt(KeyDerivation.DeriveKey(identity, TextTable.gi(), TextTable.gJ(), 32), BuildNonce(TextTable.gj()), inner);
 			// Outer message carries state byte 5 and the encrypted body; the reply is expected to
 			// carry state 6.
-			return TlvCodec.Serialize(new TlvEntry[2]
+			return TlvCodec.Serialize(new TlvEntry[]
 			{
-				new TlvEntry((byte)6, new byte[1] { 5 }),
-				new TlvEntry((byte)5, data)
+				new TlvEntry(6, new byte[] { 5 }),
+				new TlvEntry(5, encrypted)
 			});
 		}
 
-		public bool ProcessResponse(Dictionary<byte, byte[]> chunk)
+		public bool ProcessResponse(Dictionary<byte, byte[]> fields)
 		{
-			if (chunk == null)
+			if (fields == null)
 			{
 				throw new ApplicationException(TextTable.gK());
 			}
-			byte[] value;
+			byte[] state;
 			// A missing, empty or wrong state byte aborts before any decryption is tried.
-			if (!chunk.TryGetValue((byte)6, out value) || value == null || value.Length == 0 || value[0] != 6)
+			if (!fields.TryGetValue(6, out state) || state == null || state.Length == 0 || state[0] != 6)
 			{
 				throw new ApplicationException(TextTable.gk());
 			}
-			byte[] value2;
-			if (!chunk.TryGetValue((byte)5, out value2) || value2 == null || value2.Length == 0)
+			byte[] encrypted;
+			if (!fields.TryGetValue(5, out encrypted) || encrypted == null || encrypted.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gL());
 			}
 			// Decrypt throws on a bad tag, so nothing below runs on tampered or wrongly keyed
 			// data.
-			Dictionary<byte, byte[]> dictionary = TlvCodec.Parse(Decrypt(KeyDerivation.DeriveKey(identity, TextTable.gi(), TextTable.gJ(), 32), BuildNonce(TextTable.gl()), value2));
-			byte[] value3;
-			if (!dictionary.TryGetValue((byte)1, out value3) || value3 == null || value3.Length == 0)
+			Dictionary<byte, byte[]> decryptedFields = TlvCodec.Parse(Decrypt(KeyDerivation.DeriveKey(identity, TextTable.gi(), TextTable.gJ(), 32), BuildNonce(TextTable.gl()), encrypted));
+			byte[] peerName;
+			if (!decryptedFields.TryGetValue(1, out peerName) || peerName == null || peerName.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gM());
 			}
-			byte[] value4;
-			if (!dictionary.TryGetValue((byte)3, out value4) || value4 == null || value4.Length == 0)
+			byte[] peerKey;
+			if (!decryptedFields.TryGetValue(3, out peerKey) || peerKey == null || peerKey.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gm());
 			}
-			byte[] value5;
-			if (!dictionary.TryGetValue((byte)10, out value5) || value5 == null || value5.Length == 0)
+			byte[] signature;
+			if (!decryptedFields.TryGetValue(10, out signature) || signature == null || signature.Length == 0)
 			{
 				throw new ApplicationException(TextTable.gN());
 			}
 			// The signature is checked against the peer's own key from the same message, with a
 			// separately derived value in front, so it proves knowledge of identity rather than a
 			// prior key.
-			byte[] msg = Concat(new byte[3][]
+			byte[] msg = Concat(new byte[][]
 			{
 				KeyDerivation.DeriveKey(identity, TextTable.gn(), TextTable.gO(), 32),
-				value3,
-				value4
+				peerName,
+				peerKey
 			});
-			if (!Verify(value4, msg, value5))
+			if (!Verify(peerKey, msg, signature))
 			{
 				throw new ApplicationException(TextTable.go());
 			}
 			// Peer fields are set only after the signature passes; on any failure they keep
 			// earlier values.
-			PeerName = System.Text.Encoding.UTF8.GetString(value3);
-			PeerKey = value4;
+			PeerName = System.Text.Encoding.UTF8.GetString(peerName);
+			PeerKey = peerKey;
 			return true;
 		}
 
 		private static bool Verify(byte[] verificationKey, byte[] msg, byte[] signature)
 		{
 			Ed25519PublicKeyParameters key = new Ed25519PublicKeyParameters(verificationKey, 0);
-			Ed25519Signer ed25519Signer = new Ed25519Signer();
-			ed25519Signer.Init(false, key);
-			ed25519Signer.BlockUpdate(msg, 0, msg.Length);
-			return ed25519Signer.VerifySignature(signature);
+			Ed25519Signer signer = new Ed25519Signer();
+			signer.Init(false, key);
+			signer.BlockUpdate(msg, 0, msg.Length);
+			return signer.VerifySignature(signature);
 		}
 
 		private static byte[] Sign(byte[] msg, byte[] privateKey)
 		{
 			Ed25519PrivateKeyParameters key = new Ed25519PrivateKeyParameters(privateKey, 0);
-			Ed25519Signer ed25519Signer = new Ed25519Signer();
-			ed25519Signer.Init(true, key);
-			ed25519Signer.BlockUpdate(msg, 0, msg.Length);
-			return ed25519Signer.GenerateSignature();
+			Ed25519Signer signer = new Ed25519Signer();
+			signer.Init(true, key);
+			signer.BlockUpdate(msg, 0, msg.Length);
+			return signer.GenerateSignature();
 		}
 
 		/// <summary>
@@ -196,12 +194,12 @@ namespace AppleTvRemote
 				plaintext = new byte[0];
 			}
 			byte[] aeadKey = DerivePolyKey(key, nonce);
-			byte[] array = ChaChaCrypt(key, nonce, plaintext);
-			byte[] array2 = ComputeTag(aeadKey, new byte[0], array);
-			byte[] array3 = new byte[array.Length + array2.Length];
-			Array.Copy(array, 0, array3, 0, array.Length);
-			Array.Copy(array2, 0, array3, array.Length, array2.Length);
-			return array3;
+			byte[] ciphertext = ChaChaCrypt(key, nonce, plaintext);
+			byte[] tag = ComputeTag(aeadKey, new byte[0], ciphertext);
+			byte[] output = new byte[ciphertext.Length + tag.Length];
+			Array.Copy(ciphertext, 0, output, 0, ciphertext.Length);
+			Array.Copy(tag, 0, output, ciphertext.Length, tag.Length);
+			return output;
 		}
 
 		private static byte[] Decrypt(byte[] key, byte[] nonce, byte[] ciphertextAndTag)
@@ -212,19 +210,19 @@ namespace AppleTvRemote
 			{
 				throw new ApplicationException(TextTable.gf());
 			}
-			int num = ciphertextAndTag.Length - 16;
-			byte[] array = new byte[num];
-			byte[] array2 = new byte[16];
-			Array.Copy(ciphertextAndTag, 0, array, 0, num);
-			Array.Copy(ciphertextAndTag, num, array2, 0, 16);
+			int ciphertextLength = ciphertextAndTag.Length - 16;
+			byte[] ciphertext = new byte[ciphertextLength];
+			byte[] tag = new byte[16];
+			Array.Copy(ciphertextAndTag, 0, ciphertext, 0, ciphertextLength);
+			Array.Copy(ciphertextAndTag, ciphertextLength, tag, 0, 16);
 			// The tag is checked over the ciphertext before decrypting, so unauthenticated
 			// plaintext is never returned.
-			byte[] expected = ComputeTag(DerivePolyKey(key, nonce), new byte[0], array);
-			if (!ConstantTimeEquals(array2, expected))
+			byte[] expected = ComputeTag(DerivePolyKey(key, nonce), new byte[0], ciphertext);
+			if (!ConstantTimeEquals(tag, expected))
 			{
 				throw new ApplicationException(TextTable.gG());
 			}
-			return ChaChaCrypt(key, nonce, array);
+			return ChaChaCrypt(key, nonce, ciphertext);
 		}
 
 		/// <summary>
@@ -232,31 +230,31 @@ namespace AppleTvRemote
 		/// </summary>
 		private static byte[] DerivePolyKey(byte[] key, byte[] nonce)
 		{
-			ChaCha7539Engine chaCha7539Engine = new ChaCha7539Engine();
-			chaCha7539Engine.Init(true, new ParametersWithIV(new KeyParameter(key), nonce));
-			byte[] in0 = new byte[64];
-			byte[] array = new byte[64];
-			chaCha7539Engine.ProcessBytes(in0, 0, in0.Length, array, 0);
-			byte[] array2 = new byte[32];
-			Array.Copy(array, 0, array2, 0, 32);
-			return array2;
+			ChaCha7539Engine engine = new ChaCha7539Engine();
+			engine.Init(true, new ParametersWithIV(new KeyParameter(key), nonce));
+			byte[] zeros = new byte[64];
+			byte[] keystream = new byte[64];
+			engine.ProcessBytes(zeros, 0, zeros.Length, keystream, 0);
+			byte[] polyKey = new byte[32];
+			Array.Copy(keystream, 0, polyKey, 0, 32);
+			return polyKey;
 		}
 
 		private static byte[] ChaChaCrypt(byte[] key, byte[] nonce, byte[] data)
 		{
-			ChaCha7539Engine chaCha7539Engine = new ChaCha7539Engine();
-			chaCha7539Engine.Init(true, new ParametersWithIV(new KeyParameter(key), nonce));
-			byte[] in0 = new byte[64];
+			ChaCha7539Engine engine = new ChaCha7539Engine();
+			engine.Init(true, new ParametersWithIV(new KeyParameter(key), nonce));
+			byte[] zeros = new byte[64];
 			byte[] buffer = new byte[64];
 			// Discards block 0, which DerivePolyKey used, so data encryption starts at block 1 and
 			// never reuses the MAC key stream.
-			chaCha7539Engine.ProcessBytes(in0, 0, in0.Length, buffer, 0);
-			byte[] array = new byte[data.Length];
+			engine.ProcessBytes(zeros, 0, zeros.Length, buffer, 0);
+			byte[] output = new byte[data.Length];
 			if (data.Length != 0)
 			{
-				chaCha7539Engine.ProcessBytes(data, 0, data.Length, array, 0);
+				engine.ProcessBytes(data, 0, data.Length, output, 0);
 			}
-			return array;
+			return output;
 		}
 
 		private static byte[] ComputeTag(byte[] key, byte[] aad, byte[] ciphertext)
@@ -269,20 +267,20 @@ namespace AppleTvRemote
 			{
 				ciphertext = new byte[0];
 			}
-			Poly1305 poly1305 = new Poly1305();
-			poly1305.Init(new KeyParameter(key));
+			Poly1305 mac = new Poly1305();
+			mac.Init(new KeyParameter(key));
 			// Each part is padded to 16 bytes, then both lengths are appended as little-endian
 			// 64-bit values; aad is always empty here, so for 20 bytes of ciphertext the MAC
 			// covers 32 padded bytes plus 16 length bytes.
-			UpdatePadded(poly1305, aad);
-			UpdatePadded(poly1305, ciphertext);
-			byte[] array = new byte[16];
-			WriteUInt64(array, 0, (ulong)aad.Length);
-			WriteUInt64(array, 8, (ulong)ciphertext.Length);
-			poly1305.BlockUpdate(array, 0, array.Length);
-			byte[] array2 = new byte[16];
-			poly1305.DoFinal(array2, 0);
-			return array2;
+			UpdatePadded(mac, aad);
+			UpdatePadded(mac, ciphertext);
+			byte[] lengths = new byte[16];
+			WriteUInt64(lengths, 0, (ulong)aad.Length);
+			WriteUInt64(lengths, 8, (ulong)ciphertext.Length);
+			mac.BlockUpdate(lengths, 0, lengths.Length);
+			byte[] tag = new byte[16];
+			mac.DoFinal(tag, 0);
+			return tag;
 		}
 
 		private static void UpdatePadded(Poly1305 mac, byte[] data)
@@ -290,11 +288,11 @@ namespace AppleTvRemote
 			if (data != null && data.Length != 0)
 			{
 				mac.BlockUpdate(data, 0, data.Length);
-				int num = data.Length % 16;
-				if (num != 0)
+				int remainder = data.Length % 16;
+				if (remainder != 0)
 				{
-					byte[] array = new byte[16 - num];
-					mac.BlockUpdate(array, 0, array.Length);
+					byte[] padding = new byte[16 - remainder];
+					mac.BlockUpdate(padding, 0, padding.Length);
 				}
 			}
 		}
@@ -321,12 +319,12 @@ namespace AppleTvRemote
 			{
 				return false;
 			}
-			int num = 0;
+			int difference = 0;
 			for (int i = 0; i < expected.Length; i++)
 			{
-				num |= (expected[i] ^ actual[i]);
+				difference |= (expected[i] ^ actual[i]);
 			}
-			return num == 0;
+			return difference == 0;
 		}
 
 		/// <summary>
@@ -335,15 +333,15 @@ namespace AppleTvRemote
 		/// </summary>
 		private static byte[] BuildNonce(string asciiValue)
 		{
-			byte[] array = new byte[12];
+			byte[] nonce = new byte[12];
 			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(asciiValue);
-			int num = array.Length - bytes.Length;
-			if (num < 0)
+			int offset = nonce.Length - bytes.Length;
+			if (offset < 0)
 			{
-				num = 0;
+				offset = 0;
 			}
-			Array.Copy(bytes, 0, array, num, Math.Min(bytes.Length, array.Length));
-			return array;
+			Array.Copy(bytes, 0, nonce, offset, Math.Min(bytes.Length, nonce.Length));
+			return nonce;
 		}
 
 		/// <summary>
@@ -352,25 +350,25 @@ namespace AppleTvRemote
 		/// </summary>
 		private static byte[] Concat(params byte[][] arrays)
 		{
-			int num = 0;
+			int total = 0;
 			for (int i = 0; i < arrays.Length; i++)
 			{
 				if (arrays[i] != null)
 				{
-					num += arrays[i].Length;
+					total += arrays[i].Length;
 				}
 			}
-			byte[] array = new byte[num];
-			int num2 = 0;
+			byte[] output = new byte[total];
+			int offset = 0;
 			for (int j = 0; j < arrays.Length; j++)
 			{
 				if (arrays[j] != null)
 				{
-					Array.Copy(arrays[j], 0, array, num2, arrays[j].Length);
-					num2 += arrays[j].Length;
+					Array.Copy(arrays[j], 0, output, offset, arrays[j].Length);
+					offset += arrays[j].Length;
 				}
 			}
-			return array;
+			return output;
 		}
 	}
 }
