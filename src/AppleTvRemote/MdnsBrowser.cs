@@ -66,10 +66,7 @@ namespace AppleTvRemote {
                     this.SendQuery();
                     return;
                 }
-                this.Log(Resources.TextTable.GB(), new object[]
-                {
-                    this.filter
-                });
+                this.Log(Resources.TextTable.GB(), this.filter);
                 // Binds the mDNS port 5353 on the LAN adapter with a 4096-byte receive buffer.
                 this.server = new UDPServer(Resources.TextTable.Gb(), 5353, 4096, EthernetAdapterType.EthernetLANAdapter);
                 this.server.EnableUDPServer();
@@ -127,10 +124,7 @@ namespace AppleTvRemote {
                 this.SendQuery();
             }
             catch (Exception ex) {
-                this.Log(Resources.TextTable.Gc(), new object[]
-                {
-                    ex.Message
-                });
+                this.Log(Resources.TextTable.Gc(), ex.Message);
             }
         }
 
@@ -156,10 +150,7 @@ namespace AppleTvRemote {
                 }
             }
             catch (Exception ex) {
-                this.Log(Resources.TextTable.Gd(), new object[]
-                {
-                    ex.Message
-                });
+                this.Log(Resources.TextTable.Gd(), ex.Message);
             }
             finally {
                 // Re-arming can fail if Stop disposed the socket meanwhile; that failure is
@@ -263,9 +254,9 @@ namespace AppleTvRemote {
                 // names cannot desync the parse.
                 offset = dataEnd;
             }
-            foreach (KeyValuePair<string, string> keyValuePair in ptrTargets) {
-                if (keyValuePair.Key.Equals(Resources.TextTable.GD(), StringComparison.OrdinalIgnoreCase)) {
-                    string instance = keyValuePair.Value;
+            foreach (KeyValuePair<string, string> ptr in ptrTargets) {
+                if (ptr.Key.Equals(Resources.TextTable.GD(), StringComparison.OrdinalIgnoreCase)) {
+                    string instance = ptr.Value;
                     string name = MdnsBrowser.StripServiceSuffix(instance);
                     ServiceRecord record;
                     if (this.MatchesFilter(name, instance) && services.TryGetValue(instance, out record)) {
@@ -283,12 +274,7 @@ namespace AppleTvRemote {
                         // processing of this packet; the loop breaks rather than continuing.
                         if (string.Equals(this.lastName, name, StringComparison.OrdinalIgnoreCase) && string.Equals(this.lastAddress, address, StringComparison.OrdinalIgnoreCase) && this.lastPort == record.Port) {
                             if ((DateTime.UtcNow - this.lastRepeatLog).TotalMinutes >= 5.0) {
-                                this.Log(Resources.TextTable.GE(), new object[]
-                                {
-                                    name,
-                                    address,
-                                    record.Port
-                                });
+                                this.Log(Resources.TextTable.GE(), name, address, record.Port);
                                 this.lastRepeatLog = DateTime.UtcNow;
                             }
                             break;
@@ -298,12 +284,7 @@ namespace AppleTvRemote {
                         this.lastName = name;
                         this.lastAddress = address;
                         this.lastPort = record.Port;
-                        this.Log(Resources.TextTable.Ge(), new object[]
-                        {
-                            name,
-                            address,
-                            record.Port
-                        });
+                        this.Log(Resources.TextTable.Ge(), name, address, record.Port);
                         // Copied to a local so an unsubscribe between the null check and the call
                         // cannot throw.
                         EventHandler<ServiceFoundEventArgs> eventHandler = this.ServiceFound;
@@ -365,10 +346,7 @@ namespace AppleTvRemote {
         private static void WriteName(List<byte> buffer, string name) {
             // Empty labels, for example from a trailing dot, are written as a zero-length label,
             // which ends the name early on the wire.
-            string[] labels = name.Split(new char[]
-            {
-                '.'
-            });
+            string[] labels = name.Split('.');
             for (int i = 0; i < labels.Length; i++) {
                 byte[] bytes = Encoding.UTF8.GetBytes(labels[i]);
                 buffer.Add((byte)bytes.Length);
@@ -382,13 +360,13 @@ namespace AppleTvRemote {
         /// after the first pointer if one was followed, else after the terminating zero.
         /// </summary>
         private static string ReadName(byte[] data, int length, ref int offset) {
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder builder = new StringBuilder();
             int position = offset;
             bool jumped = false;
             int steps = 0;
             // The 32-step cap stops pointer loops from spinning forever on a malformed packet.
             while (position < length && steps++ < 32) {
-                int labelLength = (int)data[position++];
+                int labelLength = data[position++];
                 if (labelLength == 0) {
                     break;
                 }
@@ -398,7 +376,7 @@ namespace AppleTvRemote {
                     if (position >= length) {
                         break;
                     }
-                    int pointer = ((labelLength & 63) << 8) | (int)data[position++];
+                    int pointer = ((labelLength & 63) << 8) | data[position++];
                     // Only the first jump fixes the caller's offset; later jumps are inside the
                     // pointed-to data.
                     if (!jumped) {
@@ -411,24 +389,24 @@ namespace AppleTvRemote {
                     if (position + labelLength > length) {
                         break;
                     }
-                    if (stringBuilder.Length > 0) {
-                        stringBuilder.Append('.');
+                    if (builder.Length > 0) {
+                        builder.Append('.');
                     }
-                    stringBuilder.Append(Encoding.UTF8.GetString(data, position, labelLength));
+                    builder.Append(Encoding.UTF8.GetString(data, position, labelLength));
                     position += labelLength;
                 }
             }
             if (!jumped) {
                 offset = position;
             }
-            return stringBuilder.ToString();
+            return builder.ToString();
         }
 
         /// <summary>
         /// Big-endian, as DNS fields are; callers bounds-check before calling.
         /// </summary>
         private static int ReadUInt16(byte[] data, int offset) {
-            return ((int)data[offset] << 8) | (int)data[offset + 1];
+            return (data[offset] << 8) | data[offset + 1];
         }
 
         /// <summary>
@@ -439,7 +417,7 @@ namespace AppleTvRemote {
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
             int end = offset + length;
             while (offset < end) {
-                int entryLength = (int)data[offset++];
+                int entryLength = data[offset++];
                 if (entryLength <= 0 || offset + entryLength > end) {
                     break;
                 }

@@ -48,55 +48,46 @@ namespace AppleTvRemote {
             this.Credentials = null;
             try {
                 if (string.IsNullOrEmpty(this.FilePath) || !File.Exists(this.FilePath)) {
-                    this.Log(Resources.TextTable.GH(), Array.Empty<object>());
+                    this.Log(Resources.TextTable.GH());
                 }
                 else {
                     string[] lines = PairingStore.ReadAllLines(this.FilePath);
-                    Dictionary<string, string> dictionary = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    Dictionary<string, string> fields = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                     for (int i = 0; i < lines.Length; i++) {
-                        string text = lines[i];
-                        if (!string.IsNullOrEmpty(text)) {
-                            int num = text.IndexOf('=');
+                        string line = lines[i];
+                        if (!string.IsNullOrEmpty(line)) {
+                            int separator = line.IndexOf('=');
                             // Lines without '=' or starting with it are skipped; a later duplicate
                             // key replaces an earlier one.
-                            if (num > 0) {
-                                string key = text.Substring(0, num).Trim();
-                                string value = text.Substring(num + 1).Trim();
-                                dictionary[key] = value;
+                            if (separator > 0) {
+                                string key = line.Substring(0, separator).Trim();
+                                string value = line.Substring(separator + 1).Trim();
+                                fields[key] = value;
                             }
                         }
                     }
                     PairingCredentials loaded = new PairingCredentials();
-                    loaded.Identifier = GetString(dictionary, Resources.TextTable.W());
-                    loaded.DeviceId = GetString(dictionary, Resources.TextTable.Gh());
-                    loaded.DeviceKey = GetBytes(dictionary, Resources.TextTable.GI());
-                    loaded.ClientId = GetString(dictionary, Resources.TextTable.Gi());
-                    loaded.PublicKey = GetBytes(dictionary, Resources.TextTable.GJ());
-                    loaded.PrivateKey = GetBytes(dictionary, Resources.TextTable.Gj());
-                    loaded.Timestamp = GetString(dictionary, Resources.TextTable.GK());
+                    loaded.Identifier = GetString(fields, Resources.TextTable.W());
+                    loaded.DeviceId = GetString(fields, Resources.TextTable.Gh());
+                    loaded.DeviceKey = GetBytes(fields, Resources.TextTable.GI());
+                    loaded.ClientId = GetString(fields, Resources.TextTable.Gi());
+                    loaded.PublicKey = GetBytes(fields, Resources.TextTable.GJ());
+                    loaded.PrivateKey = GetBytes(fields, Resources.TextTable.Gj());
+                    loaded.Timestamp = GetString(fields, Resources.TextTable.GK());
                     // Partial credentials are still kept; only the log line differs by
                     // HasCredentials.
                     this.Credentials = loaded;
                     if (this.HasCredentials) {
-                        this.Log(Resources.TextTable.Gk(), new object[]
-                        {
-                            this.FilePath
-                        });
+                        this.Log(Resources.TextTable.Gk(), this.FilePath);
                     }
                     else {
-                        this.Log(Resources.TextTable.GL(), new object[]
-                        {
-                            this.FilePath
-                        });
+                        this.Log(Resources.TextTable.GL(), this.FilePath);
                     }
                 }
             }
             catch (Exception ex) {
                 this.Credentials = null;
-                this.Log(Resources.TextTable.Gl(), new object[]
-                {
-                    ex.ToString()
-                });
+                this.Log(Resources.TextTable.Gl(), ex.ToString());
             }
         }
 
@@ -109,36 +100,30 @@ namespace AppleTvRemote {
                 throw new ArgumentNullException(Resources.TextTable.GM());
             }
             try {
-                string text = PairingStore.GetDirectory(this.FilePath);
-                if (!Directory.Exists(text)) {
-                    Directory.CreateDirectory(text);
+                string directory = PairingStore.GetDirectory(this.FilePath);
+                if (!Directory.Exists(directory)) {
+                    Directory.CreateDirectory(directory);
                 }
                 if (string.IsNullOrEmpty(credentials.Timestamp)) {
                     credentials.Timestamp = DateTime.UtcNow.ToString(Resources.TextTable.Gm());
                 }
-                List<string> list = new List<string>();
-                list.Add(Resources.TextTable.GN());
-                list.Add(Resources.TextTable.Gn() + PairingStore.OrEmpty(credentials.Identifier));
-                list.Add(Resources.TextTable.GO() + PairingStore.OrEmpty(credentials.DeviceId));
-                list.Add(Resources.TextTable.Go() + ToBase64(credentials.DeviceKey));
-                list.Add(Resources.TextTable.GP() + PairingStore.OrEmpty(credentials.ClientId));
-                list.Add(Resources.TextTable.Gp() + ToBase64(credentials.PublicKey));
-                list.Add(Resources.TextTable.GQ() + ToBase64(credentials.PrivateKey));
-                list.Add(Resources.TextTable.Gq() + PairingStore.OrEmpty(credentials.Timestamp));
-                PairingStore.WriteAllLines(this.FilePath, list.ToArray());
+                List<string> lines = new List<string>();
+                lines.Add(Resources.TextTable.GN());
+                lines.Add(Resources.TextTable.Gn() + PairingStore.OrEmpty(credentials.Identifier));
+                lines.Add(Resources.TextTable.GO() + PairingStore.OrEmpty(credentials.DeviceId));
+                lines.Add(Resources.TextTable.Go() + ToBase64(credentials.DeviceKey));
+                lines.Add(Resources.TextTable.GP() + PairingStore.OrEmpty(credentials.ClientId));
+                lines.Add(Resources.TextTable.Gp() + ToBase64(credentials.PublicKey));
+                lines.Add(Resources.TextTable.GQ() + ToBase64(credentials.PrivateKey));
+                lines.Add(Resources.TextTable.Gq() + PairingStore.OrEmpty(credentials.Timestamp));
+                PairingStore.WriteAllLines(this.FilePath, lines.ToArray());
                 // Assigned only after the write succeeds, so a failed save leaves the previous
                 // credentials in memory.
                 this.Credentials = credentials;
-                this.Log(Resources.TextTable.GR(), new object[]
-                {
-                    this.FilePath
-                });
+                this.Log(Resources.TextTable.GR(), this.FilePath);
             }
             catch (Exception ex) {
-                this.Log(Resources.TextTable.Gr(), new object[]
-                {
-                    ex.ToString()
-                });
+                this.Log(Resources.TextTable.Gr(), ex.ToString());
                 throw;
             }
         }
@@ -151,20 +136,14 @@ namespace AppleTvRemote {
                 this.Credentials = null;
                 if (!string.IsNullOrEmpty(this.FilePath) && File.Exists(this.FilePath)) {
                     File.Delete(this.FilePath);
-                    this.Log(Resources.TextTable.GS(), new object[]
-                    {
-                        this.FilePath
-                    });
+                    this.Log(Resources.TextTable.GS(), this.FilePath);
                 }
                 else {
-                    this.Log(Resources.TextTable.Gs(), Array.Empty<object>());
+                    this.Log(Resources.TextTable.Gs());
                 }
             }
             catch (Exception ex) {
-                this.Log(Resources.TextTable.GT(), new object[]
-                {
-                    ex.ToString()
-                });
+                this.Log(Resources.TextTable.GT(), ex.ToString());
             }
         }
 
@@ -173,40 +152,37 @@ namespace AppleTvRemote {
         /// and trimmed at both ends; an all-symbol name gives the default.
         /// </summary>
         private static string Sanitize(string name) {
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder builder = new StringBuilder();
             for (int i = 0; i < name.Length; i++) {
                 char c = name[i];
                 if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9')) {
-                    stringBuilder.Append(c);
+                    builder.Append(c);
                 }
                 else {
-                    stringBuilder.Append('_');
+                    builder.Append('_');
                 }
             }
-            string str;
-            for (str = stringBuilder.ToString(); str.IndexOf(Resources.TextTable.Gt(), StringComparison.Ordinal) >= 0; str = str.Replace(Resources.TextTable.Gt(), Resources.TextTable.GU())) {
+            string result;
+            for (result = builder.ToString(); result.IndexOf(Resources.TextTable.Gt(), StringComparison.Ordinal) >= 0; result = result.Replace(Resources.TextTable.Gt(), Resources.TextTable.GU())) {
             }
-            str = str.Trim(new char[]
-            {
-                '_'
-            });
-            if (string.IsNullOrEmpty(str)) {
-                str = Resources.TextTable.Gf();
+            result = result.Trim('_');
+            if (string.IsNullOrEmpty(result)) {
+                result = Resources.TextTable.Gf();
             }
-            return str;
+            return result;
         }
 
         private static string GetDirectory(string path) {
             if (string.IsNullOrEmpty(path)) {
                 return Resources.TextTable.Gu();
             }
-            int num = path.LastIndexOf('\\');
+            int separator = path.LastIndexOf('\\');
             // A path without a separator, or with one only at index 0, falls back to a fixed
             // directory.
-            if (num <= 0) {
+            if (separator <= 0) {
                 return Resources.TextTable.Gu();
             }
-            return path.Substring(0, num);
+            return path.Substring(0, separator);
         }
 
         private static string GetString(Dictionary<string, string> fields, string key) {
@@ -233,36 +209,36 @@ namespace AppleTvRemote {
             return string.Empty;
         }
 
-        private static string OrEmpty(string m) {
-            return m ?? string.Empty;
+        private static string OrEmpty(string text) {
+            return text ?? string.Empty;
         }
 
         private static string[] ReadAllLines(string path) {
-            List<string> list = new List<string>();
-            using (StreamReader streamReader = new StreamReader(path, Encoding.UTF8)) {
-                string text;
-                while ((text = streamReader.ReadLine()) != null) {
-                    list.Add(text);
+            List<string> lines = new List<string>();
+            using (StreamReader reader = new StreamReader(path, Encoding.UTF8)) {
+                string line;
+                while ((line = reader.ReadLine()) != null) {
+                    lines.Add(line);
                 }
             }
-            return list.ToArray();
+            return lines.ToArray();
         }
 
         private static void WriteAllLines(string path, string[] lines) {
             // false truncates any existing file rather than appending.
-            using (StreamWriter streamWriter = new StreamWriter(path, false, Encoding.UTF8)) {
+            using (StreamWriter writer = new StreamWriter(path, false, Encoding.UTF8)) {
                 if (lines != null) {
                     for (int i = 0; i < lines.Length; i++) {
-                        streamWriter.WriteLine(lines[i]);
+                        writer.WriteLine(lines[i]);
                     }
                 }
             }
         }
 
-        private void Log(string m, params object[] args) {
+        private void Log(string format, params object[] args) {
             Action<string> action = this.Logger;
             if (action != null) {
-                action(string.Format(m, args));
+                action(string.Format(format, args));
             }
         }
     }
