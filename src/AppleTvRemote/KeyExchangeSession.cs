@@ -45,9 +45,9 @@ namespace AppleTvRemote
 				{
 					return null;
 				}
-				byte[] array = new byte[sharedSecret.Length];
-				Array.Copy(sharedSecret, array, array.Length);
-				return array;
+				byte[] copy = new byte[sharedSecret.Length];
+				Array.Copy(sharedSecret, copy, copy.Length);
+				return copy;
 			}
 		}
 

@@ -414,7 +414,7 @@ namespace AppleTvRemote {
         /// entries read so far; a later duplicate key overwrites the earlier one.
         /// </summary>
         private static Dictionary<string, string> ParseTxt(byte[] data, int offset, int length) {
-            Dictionary<string, string> dictionary = new Dictionary<string, string>();
+            Dictionary<string, string> attributes = new Dictionary<string, string>();
             int end = offset + length;
             while (offset < end) {
                 int entryLength = data[offset++];
@@ -427,13 +427,13 @@ namespace AppleTvRemote {
                 // A leading '=' (separator at 0) stores the whole entry as a key with an empty
                 // value.
                 if (separator > 0) {
-                    dictionary[entry.Substring(0, separator)] = entry.Substring(separator + 1);
+                    attributes[entry.Substring(0, separator)] = entry.Substring(separator + 1);
                 }
                 else {
-                    dictionary[entry] = string.Empty;
+                    attributes[entry] = string.Empty;
                 }
             }
-            return dictionary;
+            return attributes;
         }
 
         private void Log(string format, params object[] args) {

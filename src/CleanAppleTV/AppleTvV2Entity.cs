@@ -1948,7 +1948,7 @@ namespace CleanAppleTV
             // Typing is retried once after 3 s before the key list is reported as failed.
             if (!_client.TryEnterText(plan.Query, true, out result))
             {
-                if (!SearchPause(3000, serial)) return TextTable.bp();
+                if (!SearchPause(TypeRetryMs, serial)) return TextTable.bp();
                 if (!_client.TryEnterText(plan.Query, true, out result))
                 {
                     return TextTable.bR() + string.Join(TextTable.br(), plan.Keys) + TextTable.C() + result;
@@ -2163,27 +2163,27 @@ namespace CleanAppleTV
                 else if (key == TextTable.bH() || key == TextTable.bh() ||
                          key == TextTable.bI() || key == TextTable.bi())
                 {
-                    int value2;
+                    int waitMs;
                     // Every wait must be between 0 and 30000 ms.
-                    if (!int.TryParse(value, out value2) || value2 < 0 || value2 > MaxSearchWaitMs)
+                    if (!int.TryParse(value, out waitMs) || waitMs < 0 || waitMs > MaxSearchWaitMs)
                     {
                         return key + TextTable.bM() + MaxSearchWaitMs;
                     }
                     if (key == TextTable.bH())
                     {
-                        plan.FirstWaitMs = value2;
+                        plan.FirstWaitMs = waitMs;
                     }
                     else if (key == TextTable.bI())
                     {
-                        plan.SecondWaitMs = value2;
+                        plan.SecondWaitMs = waitMs;
                     }
                     else if (key == TextTable.bi())
                     {
-                        plan.SwitcherMs = value2;
+                        plan.SwitcherMs = waitMs;
                     }
                     else
                     {
-                        plan.SettleMs = value2;
+                        plan.SettleMs = waitMs;
                     }
                 }
                 else
