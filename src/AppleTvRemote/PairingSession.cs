@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Numerics;
+using System.Security.Cryptography;
 using System.Text;
 using Resources;
 
@@ -46,14 +48,14 @@ namespace AppleTvRemote
 
         public static PairingSession Create(string pin, byte[] salt, byte[] serverKey)
         {
-            if (string.IsNullOrEmpty(pin)) throw new System.ApplicationException(TextTable.HF());
-            if (salt == null || salt.Length == 0) throw new System.ApplicationException(TextTable.Hf());
-            if (serverKey == null || serverKey.Length == 0) throw new System.ApplicationException(TextTable.HG());
+            if (string.IsNullOrEmpty(pin)) throw new ApplicationException(TextTable.HF());
+            if (salt == null || salt.Length == 0) throw new ApplicationException(TextTable.Hf());
+            if (serverKey == null || serverKey.Length == 0) throw new ApplicationException(TextTable.HG());
 
             BigInteger B = BytesToBigInteger(serverKey);
             // A server key that is a multiple of the prime would force the shared secret to a
             // fixed value, so it is rejected before any private value is generated.
-            if (Mod(B, Prime) == BigInteger.Zero) throw new System.ApplicationException(TextTable.Hg());
+            if (Mod(B, Prime) == BigInteger.Zero) throw new ApplicationException(TextTable.Hg());
 
             BigInteger a = RandomBigInt();
             BigInteger A = BigInteger.ModPow(Generator, a, Prime);
@@ -98,7 +100,7 @@ namespace AppleTvRemote
 
         private static byte[] BigToBytes(BigInteger value)
         {
-            if (value < BigInteger.Zero) throw new System.ApplicationException(TextTable.HH());
+            if (value < BigInteger.Zero) throw new ApplicationException(TextTable.HH());
             byte[] bytes = value.ToByteArray();
             int length = bytes.Length;
             while (length > 1 && bytes[length - 1] == 0) length--;
@@ -113,7 +115,7 @@ namespace AppleTvRemote
             // 32 random bytes give a private exponent of up to 256 bits, and the loop only rejects
             // zero.
             byte[] rand = new byte[32];
-            using (var rng = new System.Security.Cryptography.RNGCryptoServiceProvider())
+            using (var rng = new RNGCryptoServiceProvider())
             {
                 BigInteger value;
                 do
@@ -160,9 +162,9 @@ namespace AppleTvRemote
 
         private static byte[] Hash(params byte[][] parts)
         {
-            using (var sha512 = new System.Security.Cryptography.SHA512Managed())
+            using (var sha512 = new SHA512Managed())
             {
-                var buffer = new System.Collections.Generic.List<byte>();
+                var buffer = new List<byte>();
                 for (int i = 0; i < parts.Length; i++)
                 {
                     // A null part is skipped, so it hashes the same as an empty one.
@@ -198,14 +200,14 @@ namespace AppleTvRemote
 
         private static byte[] BigToBytes(BigInteger value, int length)
         {
-            if (value < BigInteger.Zero) throw new System.ApplicationException(TextTable.HH());
+            if (value < BigInteger.Zero) throw new ApplicationException(TextTable.HH());
             byte[] bytes = value.ToByteArray();
             int size = bytes.Length - 1;
             while (size > 0 && bytes[size] == 0) size--;
             int used = size + 1;
             // A value wider than the requested length cannot be padded and is rejected instead of
             // being truncated.
-            if (used > length) throw new System.ApplicationException(TextTable.Hi());
+            if (used > length) throw new ApplicationException(TextTable.Hi());
             byte[] output = new byte[length];
             for (int i = 0; i < used; i++) output[length - 1 - i] = bytes[i];
             return output;

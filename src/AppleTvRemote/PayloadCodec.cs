@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Text;
 using Resources;
 
 namespace AppleTvRemote
@@ -11,56 +13,56 @@ namespace AppleTvRemote
         /// </summary>
         public static byte[] EncodeEmptyRequest(int identifier)
         {
-            var body = new System.Collections.Generic.Dictionary<string, object>();
+            var body = new Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.en());
             body.Add(TextTable.fN(), identifier);
             body.Add(TextTable.fO(), 2);
-            body.Add(TextTable.EJ(), new System.Collections.Generic.Dictionary<string, object>());
-            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            body.Add(TextTable.EJ(), new Dictionary<string, object>());
+            List<byte> buffer = new List<byte>();
             WriteValue(buffer, body);
             return buffer.ToArray();
         }
 
         public static byte[] EncodeKeyRequest(int identifier, int keyCode, bool pressed)
         {
-            var body = new System.Collections.Generic.Dictionary<string, object>();
+            var body = new Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.Hk());
             body.Add(TextTable.fN(), identifier);
             body.Add(TextTable.fO(), 2);
 
-            var values = new System.Collections.Generic.Dictionary<string, object>();
+            var values = new Dictionary<string, object>();
             values.Add(TextTable.HL(), pressed ? 1 : 2);
             values.Add(TextTable.Hk(), keyCode);
             body.Add(TextTable.EJ(), values);
 
-            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            List<byte> buffer = new List<byte>();
             WriteValue(buffer, body);
             return buffer.ToArray();
         }
 
         public static byte[] EncodeSessionRequest(int identifier, ulong timestamp, int method, int level, int phase)
         {
-            var values = new System.Collections.Generic.Dictionary<string, object>();
+            var values = new Dictionary<string, object>();
             values.Add(TextTable.Hl(), timestamp);
             values.Add(TextTable.HM(), 1);
             values.Add(TextTable.Hm(), method);
             values.Add(TextTable.HN(), level);
             values.Add(TextTable.Hn(), phase);
 
-            var body = new System.Collections.Generic.Dictionary<string, object>();
+            var body = new Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.HO());
             body.Add(TextTable.fN(), identifier);
             body.Add(TextTable.fO(), 1);
             body.Add(TextTable.EJ(), values);
 
-            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            List<byte> buffer = new List<byte>();
             WriteValue(buffer, body);
             return buffer.ToArray();
         }
 
         public static byte[] EncodeDataFrame(byte[] tlv)
         {
-            System.Collections.Generic.List<byte> data = new System.Collections.Generic.List<byte>();
+            List<byte> data = new List<byte>();
             // 0xe2 is the header of a two-entry map, so exactly two key and value pairs must
             // follow.
             data.Add(0xe2);
@@ -80,7 +82,7 @@ namespace AppleTvRemote
         private static byte[] WrapPayload(byte[] tlv)
         {
             // 0xe1 is the header of a one-entry map.
-            System.Collections.Generic.List<byte> data = new System.Collections.Generic.List<byte> { 0xe1 };
+            List<byte> data = new List<byte> { 0xe1 };
             WriteString(data, TextTable.Ho());
             WriteBytes(data, tlv);
             return data.ToArray();
@@ -88,7 +90,7 @@ namespace AppleTvRemote
 
         public static byte[] EncodeFinalFrame(byte[] tlv)
         {
-            System.Collections.Generic.List<byte> data = new System.Collections.Generic.List<byte>();
+            List<byte> data = new List<byte>();
             data.Add(0xe2);
             WriteString(data, TextTable.Ho());
             WriteBytes(data, tlv);
@@ -110,51 +112,51 @@ namespace AppleTvRemote
             packet[1] = (byte)((payload.Length >> 16) & 0xff);
             packet[2] = (byte)((payload.Length >> 8) & 0xff);
             packet[3] = (byte)(payload.Length & 0xff);
-            System.Array.Copy(payload, 0, packet, 4, payload.Length);
+            Array.Copy(payload, 0, packet, 4, payload.Length);
             return packet;
         }
 
         public static byte[] EncodeTimedRequest(int identifier, ulong token)
         {
-            var values = new System.Collections.Generic.Dictionary<string, object>();
+            var values = new Dictionary<string, object>();
             values.Add(TextTable.Hr(), TextTable.HS());
             values.Add(TextTable.Hs(), token);
 
-            var body = new System.Collections.Generic.Dictionary<string, object>();
+            var body = new Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.HR());
             body.Add(TextTable.fN(), identifier);
             body.Add(TextTable.fO(), 2);
             body.Add(TextTable.EJ(), values);
 
-            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            List<byte> buffer = new List<byte>();
             WriteValue(buffer, body);
             return buffer.ToArray();
         }
 
         public static byte[] EncodeProbeRequest(int identifier)
         {
-            var body = new System.Collections.Generic.Dictionary<string, object>();
+            var body = new Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.fL());
             body.Add(TextTable.fN(), identifier);
             body.Add(TextTable.fO(), 2);
-            body.Add(TextTable.EJ(), new System.Collections.Generic.Dictionary<string, object>());
-            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            body.Add(TextTable.EJ(), new Dictionary<string, object>());
+            List<byte> buffer = new List<byte>();
             WriteValue(buffer, body);
             return buffer.ToArray();
         }
 
         public static byte[] EncodeInfoRequest(int identifier)
         {
-            var body = new System.Collections.Generic.Dictionary<string, object>();
+            var body = new Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.fl());
             body.Add(TextTable.fN(), identifier);
             body.Add(TextTable.fO(), 2);
 
-            var values = new System.Collections.Generic.Dictionary<string, object>();
+            var values = new Dictionary<string, object>();
             values.Add(TextTable.HT(), TextTable.Ht());
 
             body.Add(TextTable.EJ(), values);
-            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            List<byte> buffer = new List<byte>();
             WriteValue(buffer, body);
             return buffer.ToArray();
         }
@@ -162,15 +164,15 @@ namespace AppleTvRemote
         /// <summary>
         /// A null content map is sent as an empty map, so the message always has four entries.
         /// </summary>
-        public static byte[] EncodeMessage(string command, int type, int identifier, System.Collections.Generic.Dictionary<string, object> content)
+        public static byte[] EncodeMessage(string command, int type, int identifier, Dictionary<string, object> content)
         {
-            var body = new System.Collections.Generic.Dictionary<string, object>();
+            var body = new Dictionary<string, object>();
             body.Add(TextTable.HK(), command);
             body.Add(TextTable.fN(), identifier);
             body.Add(TextTable.fO(), type);
-            body.Add(TextTable.EJ(), content ?? new System.Collections.Generic.Dictionary<string, object>());
+            body.Add(TextTable.EJ(), content ?? new Dictionary<string, object>());
 
-            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            List<byte> buffer = new List<byte>();
             WriteValue(buffer, body);
             return buffer.ToArray();
         }
@@ -179,9 +181,9 @@ namespace AppleTvRemote
         {
             // Each call starts a fresh reference list, so back-references never reach across
             // messages.
-            if (data == null) throw new System.ApplicationException(TextTable.Hv());
+            if (data == null) throw new ApplicationException(TextTable.Hv());
             int index = 0;
-            var references = new System.Collections.Generic.List<object>();
+            var references = new List<object>();
             int marker;
             return ReadValue(data, ref index, references, out marker);
         }
@@ -192,20 +194,20 @@ namespace AppleTvRemote
         /// </summary>
         public static byte[] EncodeNamedStringRequest(int identifier, string link, string name = null)
         {
-            var body = new System.Collections.Generic.Dictionary<string, object>();
+            var body = new Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.Hx());
             body.Add(TextTable.fN(), identifier);
             body.Add(TextTable.fO(), 2);
-            var values = new System.Collections.Generic.Dictionary<string, object>();
+            var values = new Dictionary<string, object>();
             values.Add(TextTable.Hy(), link ?? string.Empty);
             if (name != null) values.Add(TextTable.HY(), name);
             body.Add(TextTable.EJ(), values);
-            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            List<byte> buffer = new List<byte>();
             WriteValue(buffer, body);
             return buffer.ToArray();
         }
 
-        private static void WriteValue(System.Collections.Generic.List<byte> buffer, object value)
+        private static void WriteValue(List<byte> buffer, object value)
         {
             if (value == null)
             {
@@ -243,7 +245,7 @@ namespace AppleTvRemote
                         return;
                     }
 
-                    throw new System.ApplicationException(TextTable.HU());
+                    throw new ApplicationException(TextTable.HU());
                 }
 
                 WriteInteger(buffer, (ulong)number);
@@ -271,7 +273,7 @@ namespace AppleTvRemote
                 return;
             }
 
-            var list = value as System.Collections.Generic.List<object>;
+            var list = value as List<object>;
             if (list != null)
             {
                 // A list of 15 or more items uses the open-ended header 0xdf and closes with 0x03,
@@ -283,12 +285,12 @@ namespace AppleTvRemote
                 return;
             }
 
-            var map = value as System.Collections.Generic.Dictionary<string, object>;
+            var map = value as Dictionary<string, object>;
             if (map != null)
             {
                 // A map header holds only 0 to 14 entries, because a count nibble of 15 means
                 // open-ended, so larger maps are refused.
-                if (map.Count >= 0x0f) throw new System.ApplicationException(TextTable.Hu());
+                if (map.Count >= 0x0f) throw new ApplicationException(TextTable.Hu());
                 buffer.Add((byte)(0xe0 + map.Count));
                 foreach (var kvp in map)
                 {
@@ -298,12 +300,12 @@ namespace AppleTvRemote
                 return;
             }
 
-            throw new System.ApplicationException(TextTable.HV() + value.GetType().FullName);
+            throw new ApplicationException(TextTable.HV() + value.GetType().FullName);
         }
 
-        private static object ReadValue(byte[] data, ref int index, System.Collections.Generic.List<object> references, out int marker)
+        private static object ReadValue(byte[] data, ref int index, List<object> references, out int marker)
         {
-            if (index >= data.Length) throw new System.ApplicationException(TextTable.HW());
+            if (index >= data.Length) throw new ApplicationException(TextTable.HW());
             marker = data[index++];
             if (marker == 0x01) return true;
             if (marker == 0x02) return false;
@@ -354,7 +356,7 @@ namespace AppleTvRemote
             {
                 int length = marker - 0x40;
                 EnsureAvailable(data, index, length);
-                string output = System.Text.Encoding.UTF8.GetString(data, index, length);
+                string output = Encoding.UTF8.GetString(data, index, length);
                 index += length;
                 return output;
             }
@@ -364,7 +366,7 @@ namespace AppleTvRemote
                 EnsureAvailable(data, index, 1);
                 int length = data[index++];
                 EnsureAvailable(data, index, length);
-                string output = System.Text.Encoding.UTF8.GetString(data, index, length);
+                string output = Encoding.UTF8.GetString(data, index, length);
                 index += length;
                 return output;
             }
@@ -375,7 +377,7 @@ namespace AppleTvRemote
                 int length = data[index] | (data[index + 1] << 8);
                 index += 2;
                 EnsureAvailable(data, index, length);
-                string output = System.Text.Encoding.UTF8.GetString(data, index, length);
+                string output = Encoding.UTF8.GetString(data, index, length);
                 index += length;
                 return output;
             }
@@ -444,7 +446,7 @@ namespace AppleTvRemote
 
             if ((marker & 0xf0) == 0xd0)
             {
-                var list = new System.Collections.Generic.List<object>();
+                var list = new List<object>();
                 int count = marker & 0x0f;
                 while (count > 0)
                 {
@@ -465,7 +467,7 @@ namespace AppleTvRemote
 
             if ((marker & 0xf0) == 0xe0)
             {
-                var map = new System.Collections.Generic.Dictionary<string, object>();
+                var map = new Dictionary<string, object>();
                 int count = marker & 0x0f;
                 while (count > 0)
                 {
@@ -486,14 +488,14 @@ namespace AppleTvRemote
                 return map;
             }
 
-            throw new System.ApplicationException(TextTable.Hw() + marker.ToString(TextTable.gD()));
+            throw new ApplicationException(TextTable.Hw() + marker.ToString(TextTable.gD()));
         }
 
         private static void EnsureAvailable(byte[] data, int index, int count)
         {
             // The check is written as index > Length - count so that index + count cannot
             // overflow.
-            if (count < 0 || index < 0 || index > data.Length - count) throw new System.ApplicationException(TextTable.HW());
+            if (count < 0 || index < 0 || index > data.Length - count) throw new ApplicationException(TextTable.HW());
         }
 
         private static bool IsReferenceable(int marker)
@@ -506,7 +508,7 @@ namespace AppleTvRemote
             return true;
         }
 
-        private static void WriteInteger(System.Collections.Generic.List<byte> buffer, ulong value)
+        private static void WriteInteger(List<byte> buffer, ulong value)
         {
             // Values 0 to 39 fit in the marker byte itself. For example, 39 gives 0x2f, and 40
             // gives 0x30 0x28.
@@ -552,9 +554,9 @@ namespace AppleTvRemote
             buffer.Add((byte)(value >> 56));
         }
 
-        private static void WriteString(System.Collections.Generic.List<byte> buffer, string value)
+        private static void WriteString(List<byte> buffer, string value)
         {
-            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(value ?? string.Empty);
+            byte[] bytes = Encoding.UTF8.GetBytes(value ?? string.Empty);
             // The 32-byte inline limit matches the decoder's 0x40 to 0x60 range, and above that
             // the length moves into one or two following bytes.
             if (bytes.Length <= 32)
@@ -581,24 +583,24 @@ namespace AppleTvRemote
                 return;
             }
 
-            throw new System.ApplicationException(TextTable.HX());
+            throw new ApplicationException(TextTable.HX());
         }
 
         public static byte[] EncodeStringRequest(int identifier, string appId)
         {
-            var body = new System.Collections.Generic.Dictionary<string, object>();
+            var body = new Dictionary<string, object>();
             body.Add(TextTable.HK(), TextTable.Hx());
             body.Add(TextTable.fN(), identifier);
             body.Add(TextTable.fO(), 2);
-            var values = new System.Collections.Generic.Dictionary<string, object>();
+            var values = new Dictionary<string, object>();
             values.Add(TextTable.HY(), appId ?? string.Empty);
             body.Add(TextTable.EJ(), values);
-            System.Collections.Generic.List<byte> buffer = new System.Collections.Generic.List<byte>();
+            List<byte> buffer = new List<byte>();
             WriteValue(buffer, body);
             return buffer.ToArray();
         }
 
-        private static void WriteBytes(System.Collections.Generic.List<byte> buffer, byte[] bytes)
+        private static void WriteBytes(List<byte> buffer, byte[] bytes)
         {
             if (bytes == null) bytes = new byte[0];
             // Byte arrays of up to 31 bytes carry their length in the marker byte 0x70 + length.
@@ -614,32 +616,32 @@ namespace AppleTvRemote
                 buffer.Add((byte)(bytes.Length & 0xff));
                 buffer.Add((byte)((bytes.Length >> 8) & 0xff));
             }
-            else throw new System.ApplicationException(TextTable.HZ());
+            else throw new ApplicationException(TextTable.HZ());
 
             buffer.AddRange(bytes);
         }
 
         private static byte[] ReadBytes(byte[] data, ref int index)
         {
-            if (index >= data.Length) throw new System.ApplicationException(TextTable.Hz());
+            if (index >= data.Length) throw new ApplicationException(TextTable.Hz());
             int marker = data[index++];
             int length;
             if (marker >= 0x70 && marker <= 0x8f) length = marker - 0x70;
             else if (marker == 0x91)
             {
-                if (index >= data.Length) throw new System.ApplicationException(TextTable.hA());
+                if (index >= data.Length) throw new ApplicationException(TextTable.hA());
                 length = data[index++];
             }
             else if (marker == 0x92)
             {
-                if (index + 1 >= data.Length) throw new System.ApplicationException(TextTable.ha());
+                if (index + 1 >= data.Length) throw new ApplicationException(TextTable.ha());
                 length = data[index] | (data[index + 1] << 8);
                 index += 2;
             }
-            else throw new System.ApplicationException(TextTable.hB() + marker.ToString(TextTable.gD()));
+            else throw new ApplicationException(TextTable.hB() + marker.ToString(TextTable.gD()));
             // The length is checked after the header is consumed, so a truncated value fails
             // before Array.Copy runs.
-            if (index + length > data.Length) throw new System.ApplicationException(TextTable.hb());
+            if (index + length > data.Length) throw new ApplicationException(TextTable.hb());
             byte[] output = new byte[length];
             Array.Copy(data, index, output, 0, length);
             index += length;
@@ -648,7 +650,7 @@ namespace AppleTvRemote
 
         public static byte[] DecodePayload(byte[] data)
         {
-            if (data == null) throw new System.ApplicationException(TextTable.Hp());
+            if (data == null) throw new ApplicationException(TextTable.Hp());
             // The condition i + 4 < Length keeps at least one byte after the key for the value
             // marker.
             for (int i = 0; i + 4 < data.Length; i++)
@@ -660,7 +662,7 @@ namespace AppleTvRemote
                 return ReadBytes(data, ref index);
             }
 
-            throw new System.ApplicationException(TextTable.HQ());
+            throw new ApplicationException(TextTable.HQ());
         }
     }
 }
