@@ -342,7 +342,7 @@ namespace AppleTvRemote
                 }
                 _browser = new MdnsBrowser();
                 _browser.Logger = Log;
-                _browser.AddServiceFoundHandler(new EventHandler<ServiceFoundEventArgs>(OnServiceFound));
+                _browser.AddServiceFoundHandler(OnServiceFound);
                 _browser.Start(_address);
             }
             RaiseStateChanged();
@@ -1412,7 +1412,7 @@ namespace AppleTvRemote
                 _receivePending = true;
                 // At most one receive is outstanding. OK and OPERATION_PENDING both count as
                 // armed. Any other result clears the flag so the next call can retry.
-                SocketErrorCodes result = _client.ReceiveDataAsync(new TCPClientReceiveCallback(OnDataReceived));
+                SocketErrorCodes result = _client.ReceiveDataAsync(OnDataReceived);
                 if (result != SocketErrorCodes.SOCKET_OK && result != SocketErrorCodes.SOCKET_OPERATION_PENDING)
                 {
                     _receivePending = false;

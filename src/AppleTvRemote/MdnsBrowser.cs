@@ -70,7 +70,7 @@ namespace AppleTvRemote {
                 // Binds the mDNS port 5353 on the LAN adapter with a 4096-byte receive buffer.
                 this.server = new UDPServer(Resources.TextTable.Gb(), 5353, 4096, EthernetAdapterType.EthernetLANAdapter);
                 this.server.EnableUDPServer();
-                SocketErrorCodes socketErrorCodes = this.server.ReceiveDataAsync(new UDPServerReceiveCallback(this.OnDataReceived));
+                SocketErrorCodes socketErrorCodes = this.server.ReceiveDataAsync(this.OnDataReceived);
                 // Pending counts as success because the receive completes later through
                 // OnDataReceived.
                 if (socketErrorCodes != SocketErrorCodes.SOCKET_OK && socketErrorCodes != SocketErrorCodes.SOCKET_OPERATION_PENDING)
@@ -80,7 +80,7 @@ namespace AppleTvRemote {
                     throw new ApplicationException(Resources.TextTable.GC() + socketErrorCodes.ToString());
                 }
                 // First periodic query after 1 second, then every 30 seconds.
-                this.timer = new CTimer(new CTimerCallbackFunction(this.OnTimer), null, 1000L, 30000L);
+                this.timer = new CTimer(this.OnTimer, null, 1000L, 30000L);
                 // Set only after socket and timer exist, so a throw above leaves the browser not
                 // running.
                 this.running = true;
@@ -157,7 +157,7 @@ namespace AppleTvRemote {
                 // swallowed on purpose.
                 try {
                     if (this.server != null) {
-                        this.server.ReceiveDataAsync(new UDPServerReceiveCallback(this.OnDataReceived));
+                        this.server.ReceiveDataAsync(this.OnDataReceived);
                     }
                 }
                 catch {
