@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CleanAppleTV.Tests
 {
-    /// <summary>One short test a job, through the entity on the host stand-in and the Apple TV stand-in.</summary>
+    /// <summary>What the driver does, each end to end through the entity on the host stand-in and the Apple TV stand-in.</summary>
     public class DriverJobTests
     {
         private static string Loopback(string datagram)
